@@ -1,0 +1,14 @@
+using Xamarin.Forms.Xaml;
+
+namespace EvroRa.Themes
+{
+    [XamlFilePath("Themes/Default.xaml")]
+    public partial class Default : Xamarin.Forms.ResourceDictionary
+    {
+        public Default()
+        {
+            // Loads the styles from Default.xaml; without this the dictionary stays empty.
+            InitializeComponent();
+        }
+    }
+}
