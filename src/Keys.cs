@@ -1,6 +1,5 @@
 using System.Threading;
 using EvroRa.Enums;
-using Plugin.Settings;
 using Xamarin.Forms;
 
 namespace EvroRa

@@ -8,11 +8,9 @@ using EvroRa.Navigation;
 using EvroRa.Services;
 using EvroRa.Rest;
 using EvroRa.Helpers;
-using Plugin.DeviceInfo;
 using EvroRa.Controller;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.CommunityToolkit.ObjectModel;
 using EvroRa.Resources;
 
 namespace EvroRa.ViewModel

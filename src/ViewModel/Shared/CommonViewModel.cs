@@ -6,8 +6,6 @@ using EvroRa.Logging;
 using EvroRa.Resources;
 using System;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Helpers;
-using Xamarin.CommunityToolkit.ObjectModel;
 
 namespace EvroRa.ViewModel.Shared
 {

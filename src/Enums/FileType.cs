@@ -1,0 +1,11 @@
+namespace EvroRa.Enums
+{
+    /// <summary>
+    /// What a stored receipt file is.
+    /// </summary>
+    public enum FileType
+    {
+        Image,
+        Document
+    }
+}
