@@ -215,7 +215,8 @@ namespace EvroRa
                 { "production", "https://m-app.financial-portal.example" }
             };
 
-            Url = lookUp[Environment.ToString().ToLower()];
+            // EVRORA_SERVER_URL, when set, points every environment at that server instead.
+            Url = System.Environment.GetEnvironmentVariable("EVRORA_SERVER_URL") ?? lookUp[Environment.ToString().ToLower()];
 
             // Must run after Environment is assigned above, because the Adobe key is looked up
             // from it.
