@@ -2,6 +2,7 @@ using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace EvroRa.Services
 {
@@ -26,6 +27,25 @@ namespace EvroRa.Services
         public Task<TResponse> Delete<TResponse>(object command, string path)
         {
             return Send<TResponse>(HttpMethod.Delete, command, path);
+        }
+
+        /// <summary>
+        /// Posts the command and hands back the answer's payload with its webSuccessFail code as
+        /// Status and its webFailException as Error; null when the server does not answer.
+        /// </summary>
+        protected async Task<ServiceResponse<TPayload>> Respond<TPayload>(object command, string path)
+        {
+            var json = await Read<JObject>(command, path);
+            if (json == null)
+                return null;
+
+            var payload = json["payload"];
+            return new ServiceResponse<TPayload>
+            {
+                Response = payload == null || payload.Type == JTokenType.Null ? default : payload.ToObject<TPayload>(),
+                Status = (string)json["webSuccessFail"],
+                Error = (string)json["webFailException"]
+            };
         }
 
         private static async Task<TResponse> Send<TResponse>(HttpMethod method, object command, string path)
