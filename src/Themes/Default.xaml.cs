@@ -2,7 +2,6 @@ using Xamarin.Forms.Xaml;
 
 namespace EvroRa.Themes
 {
-    [XamlFilePath("Themes/Default.xaml")]
     public partial class Default : Xamarin.Forms.ResourceDictionary
     {
         public Default()
