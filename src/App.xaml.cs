@@ -10,7 +10,6 @@ using Xamarin.Forms;
 using Akavache;
 using EvroRa.Providers;
 using EvroRa.Helpers;
-using EvroRa.Constants.CustomerConstant;
 using EvroRa.Rest.v2;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
@@ -171,7 +170,7 @@ namespace EvroRa
         void InitAppCenter()
         {
             AppCenter.Start("ios=" + AppConfig.GetAppCenterId("iOS") + ";android=" + AppConfig.GetAppCenterId("Android"),
-                              typeof(Analytics), typeof(Crashes));
+                              typeof(Microsoft.AppCenter.Analytics.Analytics), typeof(Crashes));
         }
 
         public static readonly string EmailTo = "AppFeedBack@feedback.example";

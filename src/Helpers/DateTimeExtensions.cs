@@ -12,5 +12,14 @@ namespace EvroRa.Helpers
         {
             return date.ToString(Keys.DateFormat, CultureInfo.InvariantCulture);
         }
+
+        /// <summary>
+        /// False for the empty values a date picker leaves when nothing was picked
+        /// (DateTime.MinValue and DateTime.MaxValue).
+        /// </summary>
+        public static bool IsAValidDate(this DateTime date)
+        {
+            return date > DateTime.MinValue && date < DateTime.MaxValue;
+        }
     }
 }

@@ -385,8 +385,8 @@ namespace EvroRa.ViewModel
             {
                 // The existence check skips a file that vanished after the directory listing was
                 // taken.
-                if (File.Exists(file))
-                    File.Delete(file);
+                if (System.IO.File.Exists(file))
+                    System.IO.File.Delete(file);
             }
         }
 

@@ -28,7 +28,6 @@ using System.Net;
 using Environment = System.Environment;
 using Newtonsoft.Json;
 using ClaimDocument = EvroRa.Models.ClaimDocument;
-using System.Security.Policy;
 using Xamarin.Forms.PlatformConfiguration;
 using EvroRa.Services.FeatureFlags;
 using Xamarin.Forms.Extended;

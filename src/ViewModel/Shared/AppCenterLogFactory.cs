@@ -14,7 +14,32 @@ namespace EvroRa.ViewModel.Shared
 
         public void Debug(string message, Dictionary<string, string> metaData = null)
         {
-            Analytics.TrackEvent(message, metaData);
+            Microsoft.AppCenter.Analytics.Analytics.TrackEvent(message, metaData);
+        }
+
+        public void Debug(System.Exception exc, Dictionary<string, string> metaData = null)
+        {
+            Microsoft.AppCenter.Crashes.Crashes.TrackError(exc, metaData);
+        }
+
+        public void Info(string message)
+        {
+            Microsoft.AppCenter.Analytics.Analytics.TrackEvent(message);
+        }
+
+        public void Info(System.Exception exc)
+        {
+            Microsoft.AppCenter.Crashes.Crashes.TrackError(exc);
+        }
+
+        public void Error(string message)
+        {
+            Microsoft.AppCenter.Analytics.Analytics.TrackEvent(message);
+        }
+
+        public void Error(System.Exception exc)
+        {
+            Microsoft.AppCenter.Crashes.Crashes.TrackError(exc);
         }
     }
 }

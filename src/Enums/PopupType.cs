@@ -1,0 +1,11 @@
+namespace EvroRa.Enums
+{
+    /// <summary>
+    /// The look of a BasicPopup. Succcess keeps the spelling BasicPopup uses.
+    /// </summary>
+    public enum PopupType
+    {
+        Error,
+        Succcess
+    }
+}

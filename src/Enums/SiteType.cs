@@ -1,0 +1,11 @@
+namespace EvroRa.Enums
+{
+    /// <summary>
+    /// The kind of reimbursement site an employer runs; Payroll adds reimbursements to the
+    /// paycheck.
+    /// </summary>
+    public enum SiteType
+    {
+        Payroll
+    }
+}
