@@ -6,7 +6,8 @@ using EvroRa.ViewModel;
 using EvroRa.ViewModel.Accounts;
 using EvroRa.ViewModel.Dashboard;
 using EvroRa.ViewModel.Settings;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using static EvroRa.AppConfig;
 
 namespace EvroRa

@@ -34,10 +34,10 @@ namespace EvroRa.ViewModel
         private string _customAlertMessage;
         private bool _customAlertIsShown;
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public INavigationService Navigation { get; set; }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public IPage Page { get; set; }
 
         protected AppViewModel()
