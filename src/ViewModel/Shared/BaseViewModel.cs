@@ -1,10 +1,7 @@
 using EvroRa.Common;
-using EvroRa.Configurations;
 using EvroRa.DTO;
-using EvroRa.Experiments;
 using EvroRa.Helpers;
 using EvroRa.Logging;
-using EvroRa.Navigation;
 using EvroRa.Services;
 
 namespace EvroRa.ViewModel.Shared

@@ -1,6 +1,4 @@
 using EvroRa.Common;
-using EvroRa.Configurations;
-using EvroRa.Experiments;
 using EvroRa.Helpers;
 using EvroRa.Logging;
 using EvroRa.Resources;
