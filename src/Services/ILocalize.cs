@@ -1,0 +1,13 @@
+using System.Globalization;
+
+namespace EvroRa.Services
+{
+    /// <summary>
+    /// The device's language (a platform provides it).
+    /// </summary>
+    public interface ILocalize
+    {
+        CultureInfo GetCurrentCultureInfo();
+        void SetLocale(CultureInfo culture);
+    }
+}

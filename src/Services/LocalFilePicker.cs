@@ -1,0 +1,8 @@
+using EvroRa.Services.Interface;
+
+namespace EvroRa.Services
+{
+    public class LocalFilePicker : IFilePicker
+    {
+    }
+}
