@@ -419,6 +419,22 @@ namespace EvroRa.ViewModel
             }
 		}
 
+        /// <summary>
+        /// Alert with one button, which no one else can cancel.
+        /// </summary>
+        public Task DisplayAlert(string title, string message, string ok)
+        {
+            return DisplayAlert(title, message, ok, new CancellationTokenSource());
+        }
+
+        /// <summary>
+        /// Confirm dialog, which no one else can cancel; true when the member accepts.
+        /// </summary>
+        public Task<bool> DisplayAlert(string title = null, string message = null, string acceptText = null, string cancelText = null)
+        {
+            return DisplayAlert(title, message, acceptText, cancelText, new CancellationTokenSource());
+        }
+
         async Task NavigateToDashboard(PageName previousPage)
         {
             // Animation is skipped on Android, matching CheckIfTutorialIsFinished.
