@@ -18,6 +18,7 @@ namespace EvroRa.Tests
     /// Rules of the view-model-first navigation: how a push argument reaches the constructor,
     /// and what the stack and the view models' hooks see on push, pop and remove.
     /// </summary>
+    [Collection(nameof(TestPlatform))]
     public class NavigationServiceTests
     {
         private readonly NavigationService _navigation;

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Xunit;
 
 namespace EvroRa.Tests
 {
@@ -14,6 +15,11 @@ namespace EvroRa.Tests
     /// main-thread calls run inline on the calling thread, timers and the animation ticker run on
     /// thread-pool timers, RuntimePlatform is Android, and the system resources are empty.
     /// </summary>
+    [CollectionDefinition(nameof(TestPlatform), DisableParallelization = true)]
+    public class TestPlatformCollection
+    {
+    }
+
     public static class TestPlatform
     {
         private static readonly object _lock = new object();
@@ -29,6 +35,7 @@ namespace EvroRa.Tests
                 }
 
                 Device.PlatformServices = new PlatformServices();
+                Device.SetIdiom(TargetIdiom.Phone);
                 DependencyService.Register<ISystemResourcesProvider, SystemResources>();
                 _initialized = true;
             }
@@ -59,7 +66,7 @@ namespace EvroRa.Tests
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
                 new HttpClient().GetStreamAsync(uri);
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => new Store();
 
             public void OpenUriAction(Uri uri)
             {
@@ -93,6 +100,29 @@ namespace EvroRa.Tests
                 _timer = new Timer(_ => SendSignals(), null, 0, 16);
 
             protected override void DisableTimer() => _timer?.Dispose();
+        }
+
+        /// <summary>
+        /// The app's own files (UriImageSource keeps its image cache there), in a temporary
+        /// folder.
+        /// </summary>
+        class Store : IIsolatedStorageFile
+        {
+            static readonly string _root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "EvroRa.Tests.Store")).FullName;
+
+            static string Full(string path) => Path.Combine(_root, path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult((DateTimeOffset)File.GetLastWriteTimeUtc(Full(path)));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(File.Open(Full(path), mode, access));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(File.Open(Full(path), mode, access, share));
         }
 
         private class SystemResources : ISystemResourcesProvider

@@ -23,7 +23,7 @@ namespace EvroRa.Tests
     /// The Default theme as App loads it, the XAML that reads it, and the behavior and converter
     /// that need Xamarin.Forms running.
     /// </summary>
-    [Collection(nameof(ThemeTests))]
+    [Collection(nameof(TestPlatform))]
     public class ThemeTests
     {
         /// <summary>
@@ -67,7 +67,7 @@ namespace EvroRa.Tests
 
         public ThemeTests()
         {
-            MinimalPlatform.Init();
+            TestPlatform.Init();
             new Application();
             ThemeManager.ChangeTheme("Default");
         }
@@ -160,92 +160,6 @@ namespace EvroRa.Tests
 
             Assert.Equal(image.FileSource, picture.Uri.ToString());
             Assert.Equal(SVGPath.MyreceiptFolder, icon.File);
-        }
-
-        /// <summary>
-        /// The least of a platform Xamarin.Forms needs to build elements and load XAML off a
-        /// device: the main thread is the caller, there is no renderer.
-        /// </summary>
-        class MinimalPlatform : IPlatformServices
-        {
-            static readonly Lazy<bool> _init = new Lazy<bool>(() =>
-            {
-                Device.PlatformServices = new MinimalPlatform();
-                Device.SetIdiom(TargetIdiom.Phone);
-                DependencyService.Register<ISystemResourcesProvider, SystemResources>();
-                return true;
-            });
-
-            public static void Init() => _ = _init.Value;
-
-            public bool IsInvokeRequired => false;
-
-            public string RuntimePlatform => Device.Android;
-
-            public OSAppTheme RequestedTheme => OSAppTheme.Light;
-
-            public void BeginInvokeOnMainThread(Action action) => action();
-
-            public Ticker CreateTicker() => throw new NotSupportedException();
-
-            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-
-            public string GetHash(string input) => input;
-
-            public string GetMD5Hash(string input) => input;
-
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
-            {
-                switch (size)
-                {
-                    case NamedSize.Micro: return 10;
-                    case NamedSize.Small: return 12;
-                    case NamedSize.Large: return 18;
-                    default: return 14;
-                }
-            }
-
-            public Color GetNamedColor(string name) => Color.Default;
-
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
-
-            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
-
-            public IIsolatedStorageFile GetUserStoreForApplication() => new Store();
-
-            public void OpenUriAction(Uri uri) => throw new NotSupportedException();
-
-            public void QuitApplication() { }
-
-            public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
-
-            /// <summary>
-            /// The app's own files (UriImageSource keeps its image cache there), in a temporary
-            /// folder.
-            /// </summary>
-            class Store : IIsolatedStorageFile
-            {
-                static readonly string _root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "EvroRa.Tests.Store")).FullName;
-
-                static string Full(string path) => Path.Combine(_root, path);
-
-                public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
-
-                public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
-
-                public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
-
-                public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult((DateTimeOffset)File.GetLastWriteTimeUtc(Full(path)));
-
-                public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(File.Open(Full(path), mode, access));
-
-                public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(File.Open(Full(path), mode, access, share));
-            }
-
-            class SystemResources : ISystemResourcesProvider
-            {
-                public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-            }
         }
     }
 }
