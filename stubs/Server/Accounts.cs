@@ -10,7 +10,7 @@ namespace EvroRa.Server;
 public static class Accounts
 {
     /// <summary>The answer to a biometric sign-in with an unknown token: the app falls back to the web sign-in.</summary>
-    public const string LoginErrorCode = "H004";
+    public const string LoginErrorCode = "L001";
 
     public static void Register(Api a)
     {
@@ -102,7 +102,7 @@ public static class Accounts
         t.Token = State.Random("T");
         t.Device = c.Str("deviceType") ?? t.Device;
         c.S.Tokens[t.Token] = t;
-        return Ok(new { touchIdToken = t.Token, payload = t.Token });
+        return Ok(new { touchIdToken = t.Token });
     }
 
     static object CardValidate(Call c)

@@ -14,16 +14,16 @@ public static class Cards
     public static void Register(Api a)
     {
         a.On("paymentcard/list", List);
-        a.On("paymentcard/cardholders", c => { var list = Holders(c).ToList(); return Ok(new { cardholders = list, payload = list }); });
+        a.On("paymentcard/cardholders", c => { var list = Holders(c).ToList(); return Ok(new { payload = list }); });
         a.On("paymentcard/detail", Detail);
-        a.On("paymentcard/settings", c => Ok(new
+        a.On("paymentcard/settings", c => Ok(new { payload = new
         {
             HasCard = c.Job.Cards.Count > 0,
             CanOrderReplacement = c.Job.Cards.Count > 0,
             CanReportMissing = c.Job.Cards.Any(x => x.Status != LostOrStolen),
             AddUserEnabled = !c.Employer.Flags.DisablePaymentCardLink,
             RemoveUserEnabled = !c.Employer.Flags.DisablePaymentCardLink,
-        }));
+        } }));
         a.On("paymentcard/activate", Activate);
         a.On("paymentcard/cardholder/add", AddHolder);
         a.On("paymentcard/cardholder/remove", RemoveHolder);
@@ -59,7 +59,7 @@ public static class Cards
                 canReportMissing = card.Status is Active or Inactive,
             };
         });
-        return Ok(new
+        return Ok(new { payload = Ok(new
         {
             cards,
             accountsOnCard = c.Job.Accounts.Select(a => a.Name),
@@ -67,7 +67,7 @@ public static class Cards
             showCardholderAgreement = true,
             cardTypeId = 1,
             additionalCardholderFee = "$0.00",
-        });
+        }) });
     }
 
     static IEnumerable<object> Holders(Call c) => c.Job.Cards.Select(card => (card, p: Holder(c, card))).Where(x => x.p != null).Select(x => new
@@ -78,7 +78,7 @@ public static class Cards
     static object Detail(Call c)
     {
         var card = c.Job.Cards.FirstOrDefault(x => IsSelf(c, x)) ?? c.Job.Cards.FirstOrDefault() ?? throw Error("R001", "There is no card on this account.");
-        return Ok(new
+        return Ok(new { payload = new
         {
             CardStatus = HolderStatus(card.Status),
             AccountsOnCard = c.Job.Accounts.Select(a => a.Name),
@@ -89,7 +89,7 @@ public static class Cards
             PinGenerationDate = Fmt.Day(card.Pin),
             CardReplacementCost = Fee,
             CardLostStolenCost = Fee,
-        });
+        } });
     }
 
     static object Action(bool result, string message) => Ok(new { payload = new { ActionResult = result, ActionMessage = message } });

@@ -349,7 +349,7 @@ public static class Claims
             r.NeedsDocs = false;
             r.Status = r.Status == DocsNeeded ? UnderReview : r.Status == "Paid, Documents Needed" ? "Paid" : r.Status;
         }
-        return Ok(new { payload = true, UploadSuccessful = true });
+        return Ok(new { payload = true });
     }
 
     #endregion

@@ -16,7 +16,7 @@ public static class Receipts
         a.On("receipts/categories", c =>
         {
             var list = c.S.Data.ReceiptCategories.Select(x => new { Id = x.Id.ToString(), x.Name }).ToList();
-            return Ok(new { categories = list, payload = list });
+            return Ok(new { payload = list });
         });
     }
 
@@ -47,12 +47,12 @@ public static class Receipts
         var size = c.Int("PageSize", 20) is > 0 and var s ? s : 20;
         var page = Math.Max(0, c.Int("CurrentPage"));
         var all = c.Member.Receipts.OrderByDescending(r => r.Uploaded).ToList();
-        return Ok(new
+        return Ok(new { payload = new
         {
             TotalResults = all.Count,
             HaveMore = (page + 1) * size < all.Count,
             Data = all.Skip(page * size).Take(size).Select(r => Dto(c, r)),
-        });
+        } });
     }
 
     /// <summary>A ReceiptDataDto: updates the receipt with that Id, or adds one (bytes as base64 in "bytes"/"FileBytes"/"Content").</summary>
@@ -80,6 +80,6 @@ public static class Receipts
     {
         var r = c.Member.Receipts.FirstOrDefault(x => x.Id == c.Str("id")) ?? throw Error("R001", "The receipt was not found.");
         c.Member.Receipts.Remove(r);
-        return Ok(new { payload = true, DeleteSuccessful = true });
+        return Ok(new { payload = true });
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the EvroRa app's server: the web pages the app opens under its server address.
 // The identity sign-in is a plain form (no real identity service): right name and password ⇒
 // 302 to /portal/hsid/mobile/callback, whose body is exactly <pre>'[HSIDLoginDTO, ...]'</pre>.
-// Words for the app's Constants: Callback "mobile/callback", SkipCallback "skiprequest",
+// Words for the app's Constants: Callback "mobile/callback", SkipCallback "skipped?sessionId=",
 // TargetCallback "mobile/restart", InitUrl "mobile/cancel", PhoneUrlPrefix "tel:".
 using System.Net;
 using System.Security.Cryptography;
@@ -27,7 +27,7 @@ public static class WebPages
         app.MapPost($"{Hsid}/login", (HttpRequest q) => SignIn(q, s));
         app.MapPost($"{Hsid}/signin", (HttpRequest q) => SignIn(q, s));
         app.MapGet($"{Hsid}/callback", (string ticket) => Locked(() => Callback(s, ticket)));
-        app.MapGet($"{Hsid}/skiprequest", (string sid) => Results.Redirect($"{Hsid}/skip/callback?state=mobile&sessionId={Uri.EscapeDataString(sid ?? "")}"));
+        app.MapGet($"{Hsid}/skipped", (string sessionId) => Results.Redirect($"{Hsid}/skip/callback?state=mobile&sessionId={Uri.EscapeDataString(sessionId ?? "")}"));
         app.MapGet($"{Hsid}/skip/callback", (string sessionId) => Locked(() => Skip(s, sessionId)));
         app.MapGet($"{Hsid}/restart", () => Results.Redirect($"{Hsid}/login?url=mobile"));
         app.MapGet($"{Hsid}/cancel", () => Page("Sign-in cancelled", "<p>You left the sign-in page.</p>"));
@@ -74,7 +74,7 @@ public static class WebPages
             if (!m.ContactCheck) return Results.Redirect(callback);
             return Page("Check your contact details",
                 $"<p>Is this still right?</p><p>Email: {E(m.Email)}<br>Mobile: {E(m.Mobile)}</p>" +
-                $"<p><a href=\"{callback}\">Yes, continue</a></p><p><a href=\"{Hsid}/skiprequest?sid={sessions[0].Id}\">Skip for now</a></p>");
+                $"<p><a href=\"{callback}\">Yes, continue</a></p><p><a href=\"{Hsid}/skipped?sessionId={sessions[0].Id}\">Skip for now</a></p>");
         }
     }
 
