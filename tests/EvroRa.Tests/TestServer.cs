@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using EvroRa.DTO;
+using EvroRa.Server;
+using Newtonsoft.Json;
+
+namespace EvroRa.Tests
+{
+    /// <summary>
+    /// The stand-in server, started once in-process on a free loopback port, with the app's
+    /// AppConfig.Url pointed at it through EVRORA_SERVER_URL.
+    /// </summary>
+    public static class TestServer
+    {
+        private static readonly Lazy<string> _url = new Lazy<string>(() =>
+        {
+            TestPlatform.Init();
+            var url = ServerHost.Start("http://127.0.0.1:0").Urls.First();
+            Environment.SetEnvironmentVariable("EVRORA_SERVER_URL", url);
+            AppConfig.SetAppEnvironment(AppConfig.Environment);
+            return url;
+        });
+
+        public static string Url => _url.Value;
+
+        /// <summary>
+        /// Signs in on the server's sign-in page as the web view would, and reads the callback
+        /// page's login JSON as the app does.
+        /// </summary>
+        public static async Task<SessionDTO> SignInAsync(string userName, string password)
+        {
+            var client = new HttpClient();
+            var page = await client.PostAsync(Url + "/portal/hsid/mobile/signin", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["username"] = userName,
+                ["password"] = password
+            }));
+            var text = await page.Content.ReadAsStringAsync();
+            var json = text.Substring(text.IndexOf('\'') + 1, text.LastIndexOf('\'') - text.IndexOf('\'') - 1);
+            var user = JsonConvert.DeserializeObject<List<HSIDLoginDTO>>(json)[0];
+            return new SessionDTO
+            {
+                SessionID = user.SessionId,
+                Employers = user.Employers,
+                SelectedEmployer = user.Employers[0],
+                FirstName = user.Employee.FirstName,
+                LoggedIn = true
+            };
+        }
+    }
+}
