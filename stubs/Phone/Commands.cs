@@ -274,7 +274,8 @@ namespace EvroRa.Phone
             bool Busy()
             {
                 if (Volatile.Read(ref _http) > 0 || Browser.Loading > 0) return true;
-                var waitsForUser = TopPrompt() != null || PopupNavigation.Instance.PopupStack.Count > 0 || VisualElementExtension.Pending.Count > 0;
+                var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+                var waitsForUser = TopPrompt() != null || (popup != null && Interactive(popup)) || VisualElementExtension.Pending.Count > 0;
                 var working = MainThread.Operations > _operationsBefore || UserDialogs.Pending.Any(r => r.Kind == DialogRequest.LoadingKind);
                 return working && !waitsForUser && clock.Elapsed - lastWork < TimeSpan.FromSeconds(2);
             }
@@ -287,6 +288,15 @@ namespace EvroRa.Phone
                 // (A server call starts on another thread a moment after the app asks for it.)
                 if (!Busy() || clock.Elapsed > MaxWait) return;
             }
+        }
+
+        /// <summary>True when the user can do something on it (a loading popup is not).</summary>
+        static bool Interactive(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsVisible) return false;
+            if (element is Button || element is ImageButton || element is InputView || element is Xamarin.Forms.Switch || element is CheckBox || element is Picker
+                || element is View view && view.GestureRecognizers.Count > 0) return true;
+            return ((IElementController)element).LogicalChildren.Any(Interactive);
         }
 
         /// <summary>
@@ -582,7 +592,8 @@ namespace EvroRa.Phone
         static ScreenItem Find(Screen screen, string key)
         {
             if (int.TryParse(key, out var number)) return screen.Items.FirstOrDefault(i => i.Number == number);
-            return screen.Items.FirstOrDefault(i => Same(i.Label, key) || Same(i.Text, key))
+            // Something a finger can use before a plain label with the same text.
+            return screen.Items.Where(i => Same(i.Label, key) || Same(i.Text, key)).OrderBy(i => i.Kind == "label" ? 1 : 0).FirstOrDefault()
                 ?? screen.Items.FirstOrDefault(i => i.Element?.AutomationId != null && i.Element.AutomationId == key)
                 ?? screen.Items.FirstOrDefault(i => Same(i.Label?.Trim('[', ']'), key?.Trim('[', ']')))
                 ?? screen.Items.FirstOrDefault(i => i.Text?.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0);

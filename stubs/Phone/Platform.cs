@@ -28,6 +28,7 @@ namespace EvroRa.Phone
     {
         readonly ConcurrentQueue<(SendOrPostCallback Callback, object State)> _queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
         readonly AutoResetEvent _posted = new AutoResetEvent(false);
+        readonly object _turn = new object();
         int _ownerThreadId = -1;
         int _operations;
 
@@ -79,9 +80,13 @@ namespace EvroRa.Phone
 
         public override void OperationCompleted() => Interlocked.Decrement(ref _operations);
 
-        /// <summary>Makes the calling thread the main thread until the result is disposed.</summary>
+        /// <summary>
+        /// Makes the calling thread the main thread until the result is disposed; another thread
+        /// that enters meanwhile waits its turn.
+        /// </summary>
         public IDisposable Enter()
         {
+            Monitor.Enter(_turn);
             var previousOwner = Volatile.Read(ref _ownerThreadId);
             var previousContext = Current;
             Volatile.Write(ref _ownerThreadId, Environment.CurrentManagedThreadId);
@@ -90,6 +95,7 @@ namespace EvroRa.Phone
             {
                 SetSynchronizationContext(previousContext);
                 Volatile.Write(ref _ownerThreadId, previousOwner);
+                Monitor.Exit(_turn);
             });
         }
 
