@@ -178,8 +178,9 @@ namespace EvroRa.Phone
                 case Label label:
                     var text = LabelText(label);
                     if (string.IsNullOrWhiteSpace(text)) return;
-                    var tappable = HasTap(label) || label.FormattedText?.Spans.Any(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) == true;
-                    if (_row != null && !tappable && !HasTapBelowRow(label)) _rowParts.Add(text);
+                    // A link: the label, one of its spans or something around it (below its row) takes taps.
+                    var tappable = HasTap(label) || label.FormattedText?.Spans.Any(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) == true || HasTapAround(label);
+                    if (_row != null && !tappable) _rowParts.Add(text);
                     else Add(tappable ? "link" : "label", text, text, label);
                     return;
                 case Button button:
@@ -189,7 +190,7 @@ namespace EvroRa.Phone
                     Add("button", "[" + (imageButton.AutomationId ?? ImageName(imageButton.Source)) + "]" + Disabled(imageButton), imageButton.AutomationId, imageButton);
                     return;
                 case SearchBar search:
-                    Add("search", Quote(search.Placeholder) + search.Text, search.Text, search);
+                    Add("search", Quote(search.Placeholder) + search.Text, search.Placeholder, search);
                     return;
                 case Entry entry:
                     Add("entry", Quote(entry.Placeholder) + (entry.IsPassword ? new string('•', (entry.Text ?? "").Length) : entry.Text) + Disabled(entry), entry.Placeholder, entry);
@@ -418,9 +419,9 @@ namespace EvroRa.Phone
 
         void Line(string text) => _out.Append(text).Append('\n');
 
-        bool HasTapBelowRow(Element element)
+        bool HasTapAround(Element element)
         {
-            for (var e = element.Parent; e != null && e != _rowRoot; e = e.Parent)
+            for (var e = element.Parent; e != null && e != _rowRoot && !(e is Page); e = e.Parent)
                 if (e is View v && HasTap(v)) return true;
             return false;
         }
