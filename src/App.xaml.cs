@@ -10,7 +10,6 @@ using Xamarin.Forms;
 using Akavache;
 using EvroRa.Providers;
 using EvroRa.Helpers;
-using EvroRa.Rest.v2;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using System.Runtime.CompilerServices;
@@ -18,7 +17,6 @@ using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using System.Collections.ObjectModel;
-using EvroRa.EncryptModel;
 
 namespace EvroRa
 {

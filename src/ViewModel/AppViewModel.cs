@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using EvroRa.Analytics;
 using EvroRa.Resources;
-using EvroRa.DataContext;
 using EvroRa.DTO;
 using EvroRa.Helpers;
 using EvroRa.Dependencies;

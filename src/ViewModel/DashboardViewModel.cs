@@ -13,7 +13,6 @@ using EvroRa.Common;
 using EvroRa.Controls;
 using EvroRa.DTO;
 using EvroRa.Enums;
-using EvroRa.ExtensionMethods;
 using EvroRa.Helpers;
 using EvroRa.Logging;
 using EvroRa.Models;

@@ -1,6 +1,5 @@
 using System;
 using EvroRa.Analytics;
-using EvroRa.Navigation;
 using EvroRa.Resources;
 using EvroRa.Services;
 using EvroRa.Common;

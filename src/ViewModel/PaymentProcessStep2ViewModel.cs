@@ -18,7 +18,6 @@ using EvroRa.Helpers;
 using System.Threading;
 using Xamarin.Forms;
 using EvroRa.Resources;
-using EvroRa.Exceptions;
 using EvroRa.Pages;
 using Microsoft.AppCenter.Crashes;
 using Rg.Plugins.Popup.Extensions;
@@ -32,7 +31,6 @@ using Xamarin.Forms.PlatformConfiguration;
 using EvroRa.Services.FeatureFlags;
 using Xamarin.Forms.Extended;
 using EvroRa.Views;
-using EvroRa.Components;
 
 namespace EvroRa.ViewModel
 {

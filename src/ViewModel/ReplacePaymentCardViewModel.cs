@@ -1,10 +1,8 @@
 using Acr.UserDialogs;
 using EvroRa.Analytics;
 using EvroRa.Common;
-using EvroRa.Container;
 using EvroRa.Models;
 using EvroRa.Resources;
-using EvroRa.Settings;
 using EvroRa.Services;
 using System.Threading;
 using System.Threading.Tasks;

@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using EvroRa.Analytics;
 using EvroRa.Common;
 using EvroRa.DTO;
-using EvroRa.Navigation;
 using EvroRa.Resources;
 using EvroRa.Services;
 using System;

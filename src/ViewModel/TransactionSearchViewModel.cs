@@ -5,7 +5,6 @@ using EvroRa.Analytics;
 using EvroRa.Commands;
 using EvroRa.Common;
 using EvroRa.DTO;
-using EvroRa.Extensions;
 using EvroRa.Models;
 using EvroRa.Resources;
 using EvroRa.Services;

@@ -2,7 +2,6 @@ using EvroRa.Controls;
 using EvroRa.Pages;
 using EvroRa.Resources;
 using EvroRa.Services;
-using EvroRa.Utils;
 using Plugin.MediaManager;
 using Plugin.MediaManager.Abstractions;
 using SampleApp.Core;
