@@ -11,7 +11,7 @@ namespace EvroRa.Controls
     /// SelectedIndex 0 means nothing is selected, and 1 to 11 select button1 to button11. A button
     /// is shown only while its name property is non-empty.
     /// </summary>
-    public class SegmentControl : Grid
+    public partial class SegmentControl : Grid
     {
 
         /// <summary>

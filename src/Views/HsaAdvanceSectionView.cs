@@ -4,7 +4,6 @@ namespace EvroRa.Views
     /// Shows the HSA advance amounts available and owed, with a button
     /// for HSA overdraft accounts.
     /// </summary>
-    [Xamarin.Forms.Xaml.XamlFilePath("Views/HsaAdvanceSectionView.xaml")]
     public partial class HsaAdvanceSectionView : Xamarin.Forms.ContentView
     {
         /// <summary>
