@@ -21,11 +21,12 @@ namespace EvroRa.Tests
     /// Rules of the controls that the jobs rest on: what a tap or a pick selects, and what the
     /// control then shows.
     /// </summary>
+    [Collection(nameof(TestPlatform))]
     public class ControlRulesTests
     {
-        static ControlRulesTests()
+        public ControlRulesTests()
         {
-            Device.PlatformServices = new TestPlatformServices();
+            TestPlatform.Init();
         }
 
         [Fact]
@@ -170,50 +171,6 @@ namespace EvroRa.Tests
                 get => _selectedDate;
                 set => SetProperty(ref _selectedDate, value);
             }
-        }
-
-        /// <summary>
-        /// The few platform services that Xamarin.Forms asks for while controls are built.
-        /// </summary>
-        private class TestPlatformServices : IPlatformServices
-        {
-            public bool IsInvokeRequired => false;
-
-            public string RuntimePlatform => Device.Android;
-
-            public OSAppTheme RequestedTheme => OSAppTheme.Light;
-
-            public void BeginInvokeOnMainThread(Action action) => action();
-
-            public Ticker CreateTicker() => null;
-
-            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-
-            public string GetHash(string input) => input;
-
-            public string GetMD5Hash(string input) => input;
-
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
-
-            public Color GetNamedColor(string name) => Color.Default;
-
-            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Task.FromResult<Stream>(null);
-
-            public IIsolatedStorageFile GetUserStoreForApplication() => null;
-
-            public void OpenUriAction(Uri uri)
-            {
-            }
-
-            public void StartTimer(TimeSpan interval, Func<bool> callback)
-            {
-            }
-
-            public void QuitApplication()
-            {
-            }
-
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
         }
     }
 }
