@@ -39,6 +39,11 @@ namespace EvroRa.DTO
         public FileType FileType { get; set; }
 
         /// <summary>
+        /// The file of a receipt being uploaded, as base64; the server sends none back.
+        /// </summary>
+        public string Bytes { get; set; }
+
+        /// <summary>
         /// Selection goes through SetProperty so bound views refresh. With no JsonIgnore it is
         /// still serialized as a public property.
         /// </summary>

@@ -29,5 +29,13 @@ namespace EvroRa.Services
                 ErrorMessage = response.IsSuccessful ? null : response.WebFailException ?? response.WebSuccessFail
             };
         }
+
+        /// <summary>
+        /// Saves the member's email and mobile number; null when the server does not answer.
+        /// </summary>
+        public Task<UpdateProfileResponse> UpdateProfile(UpdatePersonalInformationCommand updatePersonalInformationCommand)
+        {
+            return Read<UpdateProfileResponse>(updatePersonalInformationCommand, "employee/profile/update");
+        }
     }
 }

@@ -30,7 +30,7 @@ namespace EvroRa.Services
             return Task.Run(() => Respond<List<ReceiptCategoryDTO>>(WithSession(new JObject()), "receipts/categories")).GetAwaiter().GetResult()?.Response;
         }
 
-        public Task SaveReceipt(ReceiptDataDto receipt) => Respond<ReceiptDataDto>(WithSession(JObject.FromObject(receipt)), "receipts/save");
+        public Task<ServiceResponse<ReceiptDataDto>> SaveReceipt(ReceiptDataDto receipt) => Respond<ReceiptDataDto>(WithSession(JObject.FromObject(receipt)), "receipts/save");
 
         public Task<ServiceResponse<bool>> DeleteReceipt(DeleteReceiptCommand deleteReceiptCommand) => Respond<bool>(deleteReceiptCommand, "receipts/delete");
 

@@ -9,7 +9,7 @@ namespace EvroRa.Services.Interface
     {
         Task<ServiceResponse<ReceiptListResponseDTO>> GetAll(ReceiptListCommand receiptListCommand);
         List<ReceiptCategoryDTO> GetCategory();
-        Task SaveReceipt(ReceiptDataDto receipt);
+        Task<ServiceResponse<ReceiptDataDto>> SaveReceipt(ReceiptDataDto receipt);
         Task<ServiceResponse<bool>> DeleteReceipt(DeleteReceiptCommand deleteReceiptCommand);
     }
 }
