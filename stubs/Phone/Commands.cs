@@ -131,6 +131,8 @@ namespace EvroRa.Phone
                     CrossMessaging.RequestAdded += (s, r) => Current?.Opened(r);
                     ScannerPage.RequestAdded += (s, r) => Current?.Opened(r);
                     PhonePicks.RequestAdded += (s, e) => Current?.PickOpened();
+                    Xamarin.Essentials.MediaPicker.Picker = PhonePicks.PickAsync;
+                    Xamarin.Essentials.FilePicker.Picker = PhonePicks.PickAsync;
                     MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(Gate, Page.AlertSignalName, (p, a) => Current?.Opened(a));
                     MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(Gate, Page.ActionSheetSignalName, (p, a) => Current?.Opened(a));
                     MessagingCenter.Subscribe<object, bool>(Gate, Keys.Idle, (s, on) => Current?.IdleChanged(on));
