@@ -1,11 +1,23 @@
 namespace EvroRa.Enums
 {
     /// <summary>
-    /// The choice made on the claim attachment sheet, handed to AttachDocumentCommand. No code in
-    /// the app names a value yet; the sheet's options (take photo, pick photo, documents) belong
-    /// here once the claim view-model base that shows the sheet exists.
+    /// The choice made on the claim attachment sheet, handed to AttachDocumentCommand.
     /// </summary>
     public enum AttachmentAction
     {
+        /// <summary>
+        /// Take a photo with the camera.
+        /// </summary>
+        TakePhoto,
+
+        /// <summary>
+        /// Pick a photo from the phone's photos.
+        /// </summary>
+        PickPhoto,
+
+        /// <summary>
+        /// Pick a document file.
+        /// </summary>
+        Documents
     }
 }

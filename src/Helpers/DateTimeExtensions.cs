@@ -21,5 +21,13 @@ namespace EvroRa.Helpers
         {
             return date > DateTime.MinValue && date < DateTime.MaxValue;
         }
+
+        /// <summary>
+        /// A Unix time stamp in seconds as the date it falls on (UTC), in Keys.DateFormat.
+        /// </summary>
+        public static string UnixTimeStampToDateTimeString(this long unixTimeStamp)
+        {
+            return DateTimeOffset.FromUnixTimeSeconds(unixTimeStamp).UtcDateTime.ToStringDate();
+        }
     }
 }

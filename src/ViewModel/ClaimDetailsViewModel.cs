@@ -708,68 +708,68 @@ namespace EvroRa.ViewModel
             var image = string.Empty;
             switch (status)
             {
-                case (Strings.ClaimStatusPendingDocNeededCode):
-                case (Strings.ClaimStatusPaidDocNeededCode):
+                case var _ when status == Strings.ClaimStatusPendingDocNeededCode:
+                case var _ when status == Strings.ClaimStatusPaidDocNeededCode:
                     image = Images.TakeActionIcon;
                     ClaimStatusTextColor = Colors.SynevanRedError;
                     break;
 
-                case (Strings.NotSubmittedClaimStatus):
-                case (Strings.ClaimStatusFilingCabinet):
-                case (Strings.ClaimStatusIneligibleRepaymentRequiredCode):
-                case (Strings.ClaimStatusReturnedClaimFormCode):
-                case (Strings.ClaimStatusReimbursementVoidedCode):
-                case (Strings.ClaimStatusIneligibleCode):
-                case (Strings.ClaimStatusVoidedCode):
+                case var _ when status == Strings.NotSubmittedClaimStatus:
+                case var _ when status == Strings.ClaimStatusFilingCabinet:
+                case var _ when status == Strings.ClaimStatusIneligibleRepaymentRequiredCode:
+                case var _ when status == Strings.ClaimStatusReturnedClaimFormCode:
+                case var _ when status == Strings.ClaimStatusReimbursementVoidedCode:
+                case var _ when status == Strings.ClaimStatusIneligibleCode:
+                case var _ when status == Strings.ClaimStatusVoidedCode:
                     image = Images.IncompleteIcon;
                     ClaimStatusTextColor = Colors.SynevanRedError;
                     break;
-                case (Strings.ClaimStatusPaidCode):
-                case (Strings.ClaimStatusPaidAdjStatusTBDCode):
-                case (Strings.ClaimStatusPaidDocsNotReceivedCode):
-                case (Strings.ClaimStatusPaidByOtherCode):
-                case (Strings.ClaimStatusPaidPriorAdminCode):
-                case (Strings.ClaimStatusClosedCode):
+                case var _ when status == Strings.ClaimStatusPaidCode:
+                case var _ when status == Strings.ClaimStatusPaidAdjStatusTBDCode:
+                case var _ when status == Strings.ClaimStatusPaidDocsNotReceivedCode:
+                case var _ when status == Strings.ClaimStatusPaidByOtherCode:
+                case var _ when status == Strings.ClaimStatusPaidPriorAdminCode:
+                case var _ when status == Strings.ClaimStatusClosedCode:
                     image = Images.PaidIcon;
                     ClaimStatusTextColor = Colors.SynevanDarkGreen;
                     break;
 
-                case (Strings.ClaimStatusRepaymentReceivedCode):
-                case (Strings.ClaimStatusPartiallyPaidCode):
+                case var _ when status == Strings.ClaimStatusRepaymentReceivedCode:
+                case var _ when status == Strings.ClaimStatusPartiallyPaidCode:
                     image = Images.ReadyForAction;
                     ClaimStatusTextColor = Colors.SynevanFontColorGrey;
                     break;
 
-                case (Strings.ClaimStatusHealthPlanAdjRepaymentRequiredCode):
-                case (Strings.ClaimStatusReturnedClaimFormAttachedCode):
-                case (Strings.ClaimStatusProcessingReimbursementCode):
-                case (Strings.ClaimStatusUnderReviewCode):
-                case (Strings.ClaimStatusApprovedProcessingReimbursementCode):
-                case (Strings.ClaimStatusApprovedCode):
-                case (Strings.ClaimStatusPaidUnderReviewCode):
-                case (Strings.ClaimStatusPartiallyApprovedUnderNewReviewCode):
-                case (Strings.ClaimStatusPartiallyApprovedCode):
-                case (Strings.ClaimStatusPartiallyApprovedProcessingReimbursementCode):
-                case (Strings.ClaimStatusPartiallyApprovedRepaymentRequiredCode):
-                case (Strings.ClaimStatusIneligibleUnderNewReviewCode):
-                case (Strings.ClaimStatusIneligibleCardSuspendedRepaymentRequiredCode):
-                case (Strings.ClaimStatusPartialRepaymentReceivedCode):
-                case (Strings.ClaimStatusPendingFundsVerificationCode):
-                case (Strings.ClaimStatusPartiallyPaidUnderReviewCode):
-                case (Strings.ClaimStatusLoadedAwaitingActionCode):
-                case (Strings.ClaimStatusApprovedProcessingClaimPaymentCode):
-                case (Strings.ClaimStatusProcessingCode):
-                case (Strings.ClaimStatusToBeAddedToWagesCode):
-                case (Strings.ClaimStatusToBePartiallyAddedToWagesCode):
-                case (Strings.ClaimStatusReadyForPaymentCode):
-                case (Strings.ClaimStatusPaymentNoticeSentToProviderCode):
-                case (Strings.ClaimStatusRepaymentProcessingCode):
+                case var _ when status == Strings.ClaimStatusHealthPlanAdjRepaymentRequiredCode:
+                case var _ when status == Strings.ClaimStatusReturnedClaimFormAttachedCode:
+                case var _ when status == Strings.ClaimStatusProcessingReimbursementCode:
+                case var _ when status == Strings.ClaimStatusUnderReviewCode:
+                case var _ when status == Strings.ClaimStatusApprovedProcessingReimbursementCode:
+                case var _ when status == Strings.ClaimStatusApprovedCode:
+                case var _ when status == Strings.ClaimStatusPaidUnderReviewCode:
+                case var _ when status == Strings.ClaimStatusPartiallyApprovedUnderNewReviewCode:
+                case var _ when status == Strings.ClaimStatusPartiallyApprovedCode:
+                case var _ when status == Strings.ClaimStatusPartiallyApprovedProcessingReimbursementCode:
+                case var _ when status == Strings.ClaimStatusPartiallyApprovedRepaymentRequiredCode:
+                case var _ when status == Strings.ClaimStatusIneligibleUnderNewReviewCode:
+                case var _ when status == Strings.ClaimStatusIneligibleCardSuspendedRepaymentRequiredCode:
+                case var _ when status == Strings.ClaimStatusPartialRepaymentReceivedCode:
+                case var _ when status == Strings.ClaimStatusPendingFundsVerificationCode:
+                case var _ when status == Strings.ClaimStatusPartiallyPaidUnderReviewCode:
+                case var _ when status == Strings.ClaimStatusLoadedAwaitingActionCode:
+                case var _ when status == Strings.ClaimStatusApprovedProcessingClaimPaymentCode:
+                case var _ when status == Strings.ClaimStatusProcessingCode:
+                case var _ when status == Strings.ClaimStatusToBeAddedToWagesCode:
+                case var _ when status == Strings.ClaimStatusToBePartiallyAddedToWagesCode:
+                case var _ when status == Strings.ClaimStatusReadyForPaymentCode:
+                case var _ when status == Strings.ClaimStatusPaymentNoticeSentToProviderCode:
+                case var _ when status == Strings.ClaimStatusRepaymentProcessingCode:
                     image = Images.ProcessingIcon;
                     ClaimStatusTextColor = Colors.SynevanFontColorGrey;
                     break;
                 // _readyForAction is never reset in this method, so once set it stays true for
                 // this instance.
-                case (Strings.ReadyForActionClaimStatus):
+                case var _ when status == Strings.ReadyForActionClaimStatus:
                     image = Images.ReadyForAction;
                     ClaimStatusTextColor = Colors.SynevanRedError;
                     _readyForAction = true;
@@ -791,55 +791,55 @@ namespace EvroRa.ViewModel
 
             switch (status)
             {
-                case (Strings.ClaimStatusFilingCabinetCode):
-                case (Strings.ClaimStatusReturnedClaimFormCode):
-                case (Strings.ClaimStatusReimbursementVoidedCode):
-                case (Strings.ClaimStatusNotSubmittedCode):
-                case (Strings.ClaimStatusIneligibleCode):
-                case (Strings.ClaimStatusPendingDocNeededCode):
-                case (Strings.ClaimStatusPaidDocNeededCode):
-                case (Strings.ClaimStatusVoidedCode):
-                case (Strings.ClaimStatusIneligibleRepaymentRequiredCode):
+                case var _ when status == Strings.ClaimStatusFilingCabinetCode:
+                case var _ when status == Strings.ClaimStatusReturnedClaimFormCode:
+                case var _ when status == Strings.ClaimStatusReimbursementVoidedCode:
+                case var _ when status == Strings.ClaimStatusNotSubmittedCode:
+                case var _ when status == Strings.ClaimStatusIneligibleCode:
+                case var _ when status == Strings.ClaimStatusPendingDocNeededCode:
+                case var _ when status == Strings.ClaimStatusPaidDocNeededCode:
+                case var _ when status == Strings.ClaimStatusVoidedCode:
+                case var _ when status == Strings.ClaimStatusIneligibleRepaymentRequiredCode:
                     claimStatus = Strings.ClaimStatusIncomplete;
                     break;
 
-                case (Strings.ClaimStatusProcessingReimbursementCode):
-                case (Strings.ClaimStatusUnderReviewCode):
-                case (Strings.ClaimStatusApprovedProcessingReimbursementCode):
-                case (Strings.ClaimStatusApprovedCode):
-                case (Strings.ClaimStatusPaidUnderReviewCode):
-                case (Strings.ClaimStatusPartiallyApprovedRepaymentRequiredCode):
-                case (Strings.ClaimStatusPartiallyApprovedUnderNewReviewCode):
-                case (Strings.ClaimStatusPartiallyApprovedCode):
-                case (Strings.ClaimStatusPartiallyApprovedProcessingReimbursementCode):
-                case (Strings.ClaimStatusIneligibleUnderNewReviewCode):
-                case (Strings.ClaimStatusIneligibleCardSuspendedRepaymentRequiredCode):
-                case (Strings.ClaimStatusPartialRepaymentReceivedCode):
-                case (Strings.ClaimStatusPendingFundsVerificationCode):
-                case (Strings.ClaimStatusPartiallyPaidUnderReviewCode):
-                case (Strings.ClaimStatusLoadedAwaitingActionCode):
-                case (Strings.ClaimStatusHealthPlanAdjRepaymentRequiredCode):
-                case (Strings.ClaimStatusReturnedClaimFormAttachedCode):
-                case (Strings.ClaimStatusApprovedProcessingClaimPaymentCode):
-                case (Strings.ClaimStatusProcessingCode):
-                case (Strings.ClaimStatusToBeAddedToWagesCode):
-                case (Strings.ClaimStatusToBePartiallyAddedToWagesCode):
-                case (Strings.ClaimStatusReadyForPaymentCode):
-                case (Strings.ClaimStatusPaymentNoticeSentToProviderCode):
-                case (Strings.ClaimStatusRepaymentProcessingCode):
-                case (Strings.ClaimStatusRepaymentReceivedCode):
-                case (Strings.ClaimStatusPartiallyPaidCode):
+                case var _ when status == Strings.ClaimStatusProcessingReimbursementCode:
+                case var _ when status == Strings.ClaimStatusUnderReviewCode:
+                case var _ when status == Strings.ClaimStatusApprovedProcessingReimbursementCode:
+                case var _ when status == Strings.ClaimStatusApprovedCode:
+                case var _ when status == Strings.ClaimStatusPaidUnderReviewCode:
+                case var _ when status == Strings.ClaimStatusPartiallyApprovedRepaymentRequiredCode:
+                case var _ when status == Strings.ClaimStatusPartiallyApprovedUnderNewReviewCode:
+                case var _ when status == Strings.ClaimStatusPartiallyApprovedCode:
+                case var _ when status == Strings.ClaimStatusPartiallyApprovedProcessingReimbursementCode:
+                case var _ when status == Strings.ClaimStatusIneligibleUnderNewReviewCode:
+                case var _ when status == Strings.ClaimStatusIneligibleCardSuspendedRepaymentRequiredCode:
+                case var _ when status == Strings.ClaimStatusPartialRepaymentReceivedCode:
+                case var _ when status == Strings.ClaimStatusPendingFundsVerificationCode:
+                case var _ when status == Strings.ClaimStatusPartiallyPaidUnderReviewCode:
+                case var _ when status == Strings.ClaimStatusLoadedAwaitingActionCode:
+                case var _ when status == Strings.ClaimStatusHealthPlanAdjRepaymentRequiredCode:
+                case var _ when status == Strings.ClaimStatusReturnedClaimFormAttachedCode:
+                case var _ when status == Strings.ClaimStatusApprovedProcessingClaimPaymentCode:
+                case var _ when status == Strings.ClaimStatusProcessingCode:
+                case var _ when status == Strings.ClaimStatusToBeAddedToWagesCode:
+                case var _ when status == Strings.ClaimStatusToBePartiallyAddedToWagesCode:
+                case var _ when status == Strings.ClaimStatusReadyForPaymentCode:
+                case var _ when status == Strings.ClaimStatusPaymentNoticeSentToProviderCode:
+                case var _ when status == Strings.ClaimStatusRepaymentProcessingCode:
+                case var _ when status == Strings.ClaimStatusRepaymentReceivedCode:
+                case var _ when status == Strings.ClaimStatusPartiallyPaidCode:
                     claimStatus = Strings.ClaimStatusInProgress;
                     break;
-                case (Strings.ReadyForActionClaimStatus):
+                case var _ when status == Strings.ReadyForActionClaimStatus:
                     claimStatus = Strings.ClaimStatusReadyForAction;
                     break;
-                case (Strings.ClaimStatusPaidCode):
-                case (Strings.ClaimStatusPaidAdjStatusTBDCode):
-                case (Strings.ClaimStatusPaidDocsNotReceivedCode):
-                case (Strings.ClaimStatusPaidPriorAdminCode):
-                case (Strings.ClaimStatusPaidByOtherCode):
-                case (Strings.ClaimStatusClosedCode):
+                case var _ when status == Strings.ClaimStatusPaidCode:
+                case var _ when status == Strings.ClaimStatusPaidAdjStatusTBDCode:
+                case var _ when status == Strings.ClaimStatusPaidDocsNotReceivedCode:
+                case var _ when status == Strings.ClaimStatusPaidPriorAdminCode:
+                case var _ when status == Strings.ClaimStatusPaidByOtherCode:
+                case var _ when status == Strings.ClaimStatusClosedCode:
                     claimStatus = Strings.ClaimStatusPaid;
                     break;
                 default:

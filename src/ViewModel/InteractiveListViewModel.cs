@@ -24,6 +24,7 @@ namespace EvroRa.ViewModel
         private bool _itemSelectionShowsDetail;
         private bool _isTextEnabled;
         private bool _isListEnabled;
+        private bool _canEdit = true;
 
         public string EmptyListMessage
         {
@@ -87,6 +88,15 @@ namespace EvroRa.ViewModel
         {
             get => _isListEnabled;
             set => SetProperty(ref _isListEnabled, value);
+        }
+
+        /// <summary>
+        /// Whether the Add bar under the list is shown; true unless the screen turns adding off.
+        /// </summary>
+        public bool CanEdit
+        {
+            get => _canEdit;
+            set => SetProperty(ref _canEdit, value);
         }
 
         public RelayCommand<ListItemType> ListItemSelectedCommand { get; set; }

@@ -71,7 +71,7 @@ namespace EvroRa.ViewModel
             ClaimSubmittedMessage = Strings.ClaimSubmitedMessage;
 
             //If it is payroll reimbursement
-            if (this.accountService.EmployerSettings.EmployerExperience == Enums.SiteType.Payroll)
+            if (this.accountService.EmployerSettings.EmployerExperience.ToString() == Enums.SiteType.Payroll.ToString())
             {  //and the claim type was wellness or childcare
                 // The match is a substring check, so any category name containing the wellness or
                 // childcare text takes the payroll message; a null ServiceCategoryName throws

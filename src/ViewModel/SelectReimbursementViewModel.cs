@@ -5,7 +5,6 @@ using EvroRa.Common;
 using EvroRa.Resources;
 using EvroRa.Models;
 using Xamarin.Forms;
-using Model;
 
 namespace EvroRa.ViewModel
 {
