@@ -1,4 +1,5 @@
 using System;
+using EvroRa.Resources;
 using EvroRa.ViewModel;
 using Xamarin.Forms;
 
@@ -15,13 +16,13 @@ namespace EvroRa.Pages
 
             _goToAddCardHolderButton = new ToolbarItem
             {
-                Text = Resources.Strings.AddSmallCaps,
+                Text = Strings.AddSmallCaps,
                 Priority = 1
             };
 
             ToolbarItems.Add(_goToAddCardHolderButton);
 
-            Title = Resources.Strings.PaymentCardholders;
+            Title = Strings.PaymentCardholders;
 
             // Pages pushed from this one show an empty back-button title.
             NavigationPage.SetBackButtonTitle(this, string.Empty);
@@ -29,9 +30,9 @@ namespace EvroRa.Pages
 
         public void OnDelete(object sender, EventArgs e)
         {
-            if(_viewModel.removeUserEnabled)
+            if(!_viewModel.removeUserEnabled)
             {
-                DisplayAlert(Resources.Strings.Disabled, Resources.Strings.DisabledRemovingCardholders, Resources.Strings.Ok);
+                DisplayAlert(Strings.Disabled, Strings.DisabledRemovingCardholders, Strings.Ok);
 
                 return;
             }

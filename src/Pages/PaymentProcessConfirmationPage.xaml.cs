@@ -1,13 +1,12 @@
-using EvroRa.Extensions;
+using EvroRa.Analytics;
+using EvroRa.Enums;
 using EvroRa.Resources;
 using MvvmHelpers;
 using MvvmHelpers.Commands;
-using EvroRa.ViewModels;
 using Microsoft.AppCenter.Analytics;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using EvroRa.Extensions;
 using EvroRa.Helpers;
 using EvroRa.Controls;
 using EvroRa.Controls.Shapes;
@@ -17,6 +16,27 @@ namespace EvroRa.Pages
 	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class PaymentProcessConfirmationPage : BasePaymentContentPage
 	{
+		private PaymentProcessConfirmationPage paymentProcessConfirmationPage;
+		private StackLayout stepsDots;
+		private BindableStackLayout DocumentList;
+		private AnimatedStackLayout stackLayoutPrev;
+		private AnimatedStackLayout stackLayoutConfirm;
+
+		public PaymentProcessConfirmationPage()
+		{
+			InitializeComponent();
+
+			NavigationPage.SetHasNavigationBar(this, true);
+			NavigationPage.SetHasBackButton(this, false);
+		}
+
+		protected override void OnAppearing()
+		{
+			base.OnAppearing();
+
+			AnalyticsHelper.Track(PageName.PaymentProcessConfirmation);
+		}
+
 		/// <summary>
 		/// Builds the page in code; the row, title/value label order and visibility bindings must
 		/// stay paired line for line.
@@ -25,9 +45,9 @@ namespace EvroRa.Pages
 		{
 			paymentProcessConfirmationPage = this;
 
-			SetBinding(TitleProperty, "NavigationBarTitle");
+			this.SetBinding(TitleProperty, "NavigationBarTitle");
 			AutomationProperties.SetIsInAccessibleTree(this, true);
-			SetBinding(AutomationProperties.NameProperty, "NavigationBarTitle");
+			this.SetBinding(AutomationProperties.NameProperty, "NavigationBarTitle");
 			HasBackground = true;
 			BackgroundColor = Color.White;
 
@@ -307,6 +327,68 @@ namespace EvroRa.Pages
 			scrollView.Content = contentGrid;
 			rootGrid.Children.Add(scrollView);
 			Content = rootGrid;
+		}
+
+		/// <summary>
+		/// Builds one row of the document list: an icon and the underlined document name. A tap
+		/// runs the page's SelectedClaimDocCommand with the document's Path.
+		/// </summary>
+		private sealed class DocumentItemTemplate
+		{
+			internal object[] parentValues;
+
+			internal PaymentProcessConfirmationPage root;
+
+			internal object LoadDataTemplate()
+			{
+				var stackLayout = new StackLayout
+				{
+					Padding = new Thickness(0, 5, 5, 5),
+					HeightRequest = 25,
+					HorizontalOptions = LayoutOptions.Start,
+					Orientation = StackOrientation.Horizontal,
+					VerticalOptions = LayoutOptions.Center
+				};
+
+				var tapGestureRecognizer = new TapGestureRecognizer();
+				// The row's BindingContext is the document item, so the command is reached through
+				// the page's BindingContext rather than bound relative to the row.
+				tapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.SelectedClaimDocCommand", source: root));
+				// A relative "Path" binding resolves against the document item, so each tap passes
+				// that row's own path.
+				tapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("Path"));
+
+				stackLayout.GestureRecognizers.Add(tapGestureRecognizer);
+
+				var image = new Image
+				{
+					HeightRequest = 15,
+					HorizontalOptions = LayoutOptions.Center,
+					Source = Images.CalendarGrayIco,
+					VerticalOptions = LayoutOptions.Center,
+					WidthRequest = 15
+				};
+				stackLayout.Children.Add(image);
+
+				var label = new ExtendedLabel
+				{
+					AutomationId = AutomationID.DocumentName,
+					HorizontalOptions = LayoutOptions.Center,
+					VerticalOptions = LayoutOptions.Center,
+					TextStyle = TextStyling.Underline
+				};
+				// The label is the tap target announced to screen readers; the help text presents
+				// it as a button, although the tap is handled by the enclosing layout.
+				AutomationProperties.SetIsInAccessibleTree(label, true);
+				AutomationProperties.SetHelpText(label, "View Attachment, Button");
+				// A dynamic resource lets the font size follow later changes to the
+				// "FontSizeMedium1" resource.
+				label.SetDynamicResource(Label.FontSizeProperty, "FontSizeMedium1");
+				label.SetBinding(Label.TextProperty, new Binding("Name"));
+				stackLayout.Children.Add(label);
+
+				return stackLayout;
+			}
 		}
 	}
 }

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace EvroRa.Pages
 {
-    [XamlFilePath("Pages/Payments/PaymentProcessStep2Page.xaml")]
     public partial class PaymentProcessStep2Page : BasePaymentContentPage
     {
         private PaymentProcessStep2ViewModel _viewModel;

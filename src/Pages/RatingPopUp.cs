@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using EvroRa.Analytics;
 using EvroRa.Controls;
 using EvroRa.Controls.Extended;
-using EvroRa.Pages.Rating;
 using EvroRa.Resources;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;

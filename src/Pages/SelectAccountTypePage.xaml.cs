@@ -1,5 +1,4 @@
 using EvroRa.Resources;
-using EvroRa.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,5 @@
 using EvroRa.Models;
 using EvroRa.Resources;
-using EvroRa.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

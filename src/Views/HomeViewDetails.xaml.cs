@@ -1,4 +1,3 @@
-using EvroRa.ViewModels;
 using System;
 using Xamarin.Forms;
 

@@ -16,11 +16,6 @@ namespace EvroRa.Views
                 return BindingContext as PaymentCardViewModel;
             }
         }
-        public PaymentCardView()
-        {
-            InitializeComponent();
-        }
-
         public void SubscribeToReaderConnection()
         {
             // CardVm is null until a PaymentCardViewModel is set as BindingContext; calling this
@@ -140,6 +135,16 @@ namespace EvroRa.Views
             layout.Children.Add(cardList);
 
             Content = layout;
+        }
+
+        /// <summary>
+        /// Builds one card cell of the list. The template looks up its converters in this view's
+        /// resources first, then in the application's.
+        /// </summary>
+        private object LoadCardTemplate()
+        {
+            var template = new PaymentCardTemplate { parentValues = new object[] { this } };
+            return template.LoadDataTemplate();
         }
     }
 }

@@ -10,6 +10,11 @@ namespace EvroRa.Views
         private sealed partial class PaymentCardTemplate
         {
             /// <summary>
+            /// The elements whose resources FindStaticResource searches, nearest first.
+            /// </summary>
+            internal object[] parentValues;
+
+            /// <summary>
             /// Builds one list cell for a payment card in code. The frame holds a two-column grid
             /// with status, name, number, dates and an optional actions section. Returns a
             /// ViewCell.

@@ -4,7 +4,6 @@ using EvroRa.Models;
 
 namespace EvroRa.Views
 {
-    [Xamarin.Forms.Xaml.XamlFilePath("Views/Settings/PaymentCardView.xaml")]
     public partial class PaymentCardView : ContentView
     {
         #region layout
