@@ -69,6 +69,7 @@ namespace EvroRa
         private const string HsidAccountRecoveryUrl = "portal/hsid/mobile/profile?sessionId=";
         private const string HsidSkip = "portal/hsid/mobile/skip/callback?";
         public static string TaxUrl = "https://secure.financial-portal.example";
+        public static string SOLTETIXUrl = "https://www.soltetix.example";
         public static string QMEUrl = "https://store.health-group.example/expense-eligibility/?utm_source=synevan-bank&utm_medium=digital&utm_content=qme-post-login&utm_campaign=synevan-store-of-partner-banners-2022";
         /// <summary>
         /// Every platform other than Android is reported as "IPhone".

@@ -5,11 +5,11 @@ using Xamarin.Forms.Xaml;
 
 using EvroRa.ViewModel;
 using EvroRa.Analytics;
+using EvroRa.Resources;
 
 namespace EvroRa.Pages
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages/Settings/BankingPage.xaml")]
     public partial class BankingPage : BaseContentPage
 	{
         public BankingPage()
@@ -22,7 +22,7 @@ namespace EvroRa.Pages
 			NavigationPage.SetHasBackButton(this, false);
 #pragma warning restore CS0618 // Type or member is obsolete
 
-			Title = Resources.Strings.BankAccounts;
+			Title = Strings.BankAccounts;
         }
 
 		protected override void OnBindingContextChanged()

@@ -2,10 +2,9 @@ using System.Runtime.CompilerServices;
 using EvroRa.Controls;
 using EvroRa.Helpers;
 using EvroRa.Pages.Shared;
-using EvroRa.Presenters.Shared;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using iOSPage = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 using Xamarin.Forms.Xaml;
 
 namespace EvroRa.Pages
@@ -21,7 +20,7 @@ namespace EvroRa.Pages
 
         public bool HasBackground { private get; set; }
 
-        public bool IsEdgedDisplay => Device.Idiom == TargetIdiom.Phone && On<iOS>().SafeAreaInsets().Top >= 40;
+        public bool IsEdgedDisplay => Device.Idiom == TargetIdiom.Phone && iOSPage.SafeAreaInsets(On<iOS>()).Top >= 40;
 
         protected void CheckForEmoticons(object sender, TextChangedEventArgs e)
         {

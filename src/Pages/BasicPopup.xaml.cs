@@ -1,5 +1,6 @@
 using System;
 using EvroRa.Enums;
+using EvroRa.Resources;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -7,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace EvroRa.Pages
 {
-    [XamlFilePath("Pages/Shared/BasicPopup.xaml")]
     public partial class BasicPopup : PopupPage
     {
         private readonly Action<bool> _callback;
@@ -17,7 +17,7 @@ namespace EvroRa.Pages
         /// <summary>
         /// Only the three-string constructor replaces this text.
         /// </summary>
-        private string _buttonText = Resources.Strings.Ok;
+        private string _buttonText = Strings.Ok;
 
 
         public BasicPopup(string title, string message)
@@ -38,14 +38,14 @@ namespace EvroRa.Pages
             switch(type)
             {
                 case PopupType.Succcess:
-                    _title = Resources.Strings.Success;
+                    _title = Strings.Success;
                     break;
                 case PopupType.Error:
-                    _title = Resources.Strings.Error;
+                    _title = Strings.Error;
                     break;
                 // Any type other than success or error gets the warning title.
                 default:
-                    _title = Resources.Strings.Warning;
+                    _title = Strings.Warning;
                     break;
             }
             _message = message;

@@ -9,7 +9,6 @@ using EvroRa.ViewModel;
 namespace EvroRa.Pages
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages/Settings/ChatPage.xaml")]
 
     public partial class ChatPage : BaseContentPage
 	{

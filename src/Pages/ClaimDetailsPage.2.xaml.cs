@@ -1,18 +1,12 @@
 using EvroRa.Controls;
-using EvroRa.Controls.Global;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
 using Acr.UserDialogs;
-using EvroRa.Statics;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using EvroRa.Resources;
-using EvroRa.Pages.Login.Claim.Documents;
 using Microsoft.AppCenter.Analytics;
 using EvroRa.Model;
-using EvroRa.ViewModel.Login;
-using EvroRa.ViewModels;
 
 namespace EvroRa.Pages
 {
@@ -28,13 +22,6 @@ namespace EvroRa.Pages
         private StackLayout documentsGrid;
         private BindableStackLayout DocumentList;
         private Label ECertifySummaryLabel;
-
-        public ClaimDetailsPage()
-        {
-            InitializeComponent();
-            
-            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
-        }
 
         /// <summary>
         /// Builds the page in code rather than from XAML. It declares the LabelTitleView styles
@@ -400,6 +387,62 @@ namespace EvroRa.Pages
 
             claimDetailsPage = this;
             Content = scrollView;
+        }
+
+        /// <summary>
+        /// Builds one row of DocumentList for a claim document: a calendar icon and the document's
+        /// name, underlined. A tap runs the page view model's SelectedClaimDocCommand with the
+        /// document's Path, which opens it in the image or PDF viewer.
+        /// </summary>
+        private sealed class DocumentItemTemplateLoader
+        {
+            internal ClaimDetailsPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate()
+            {
+                var row = new StackLayout
+                {
+                    Padding = new Thickness(0, 5, 5, 5),
+                    AutomationId = AutomationID.ViewDocumentsButton,
+                    HeightRequest = 25,
+                    HorizontalOptions = LayoutOptions.Start,
+                    Orientation = StackOrientation.Horizontal,
+                    VerticalOptions = LayoutOptions.Center
+                };
+                // The row has no text of its own for screen readers, so every row gets the same
+                // name.
+                AutomationProperties.SetName(row, Strings.ViewDocument);
+                AutomationProperties.SetIsInAccessibleTree(row, true);
+
+                var tap = new TapGestureRecognizer();
+                // The row's BindingContext is its document, so the command comes from the page's
+                // view model; root must be set before the first row is built.
+                tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.SelectedClaimDocCommand", source: root));
+                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, "Path");
+                row.GestureRecognizers.Add(tap);
+
+                row.Children.Add(new Image
+                {
+                    Source = Images.CalendarGrayIco,
+                    HeightRequest = 15,
+                    HorizontalOptions = LayoutOptions.Center,
+                    VerticalOptions = LayoutOptions.Center,
+                    WidthRequest = 15
+                });
+
+                var nameLabel = new ExtendedLabel
+                {
+                    HorizontalOptions = LayoutOptions.Center,
+                    TextStyle = Enums.TextStyling.Underline,
+                    VerticalOptions = LayoutOptions.Center
+                };
+                nameLabel.SetDynamicResource(Label.FontSizeProperty, "FontSizeMedium1");
+                nameLabel.SetBinding(Label.TextProperty, "Name");
+                row.Children.Add(nameLabel);
+
+                return row;
+            }
         }
     }
 }

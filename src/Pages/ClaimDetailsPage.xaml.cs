@@ -15,6 +15,7 @@ namespace EvroRa.Pages
         public ClaimDetailsPage()
         {
             InitializeComponent();
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
 
             if (DesignMode.IsDesignModeEnabled) { return; }
 

@@ -2,7 +2,6 @@ using EvroRa.Analytics;
 using EvroRa.Services;
 using EvroRa.ViewModel;
 using EvroRa.ViewModel.Dashboard;
-using EvroRa.ViewModel.Validations;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,5 @@
 using EvroRa.Analytics;
+using EvroRa.Resources;
 using EvroRa.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -14,7 +15,7 @@ namespace EvroRa.Pages
         public DocumentViewerPage()
         {
             InitializeComponent();
-            Title = Resources.Strings.DocumentViewerNavigationTitle;
+            Title = Strings.DocumentViewerNavigationTitle;
 			NavigationPage.SetHasNavigationBar(this, true);
 			NavigationPage.SetBackButtonTitle(this, string.Empty);
 			webview.Navigated += WebView_Navigated;

@@ -1,4 +1,3 @@
-using EvroRa.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,5 @@
 using EvroRa.Analytics;
+using EvroRa.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -13,7 +14,7 @@ namespace EvroRa.Pages
             NavigationPage.SetBackButtonTitle(this, string.Empty);
             NavigationPage.SetHasNavigationBar(this, true);
             NavigationPage.SetHasBackButton(this, false);
-            Title = Resources.Strings.HSAContribution;
+            Title = Strings.HSAContribution;
         }
         protected override void OnBindingContextChanged()
         {

@@ -6,7 +6,6 @@ using EvroRa.Helpers;
 using EvroRa.Models;
 using EvroRa.Resources;
 using EvroRa.ViewModel;
-using EvroRa.ViewModel.Interface;
 using EvroRa.Views;
 using Microsoft.AppCenter.Crashes;
 using System;

@@ -1,4 +1,3 @@
-using EvroRa.Services.Navigation;
 using EvroRa.Resources;
 using Xamarin.Forms;
 using EvroRa.Helpers;

@@ -1,4 +1,5 @@
 using EvroRa.Analytics;
+using EvroRa.Resources;
 using EvroRa.ViewModel.Dashboard;
 using System;
 using Xamarin.Forms;
@@ -12,7 +13,7 @@ namespace EvroRa.Pages.Dashboard
         public PDFViewerPage()
         {
             InitializeComponent();
-            Title = Resources.Strings.DocumentViewerNavigationTitle;
+            Title = Strings.DocumentViewerNavigationTitle;
             NavigationPage.SetHasNavigationBar(this, true);
             NavigationPage.SetBackButtonTitle(this, String.Empty);
         }

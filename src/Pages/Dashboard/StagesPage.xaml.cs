@@ -1,4 +1,3 @@
-using EvroRa.Pages.Account;
 using EvroRa.Resources;
 using Xamarin.Forms;
 
