@@ -144,6 +144,18 @@ namespace EvroRa.ViewModel
             CardFAQCommand = new RelayCommand(async () => await GoToCardFAQ());
         }
 
+        /// <summary>
+        /// Called by PaymentCardView when it shows; no card reader is attached to the app, so
+        /// there is no connection to follow.
+        /// </summary>
+        public void SubscribeToReaderConnection()
+        {
+        }
+
+        public void UnsubscribeToReaderConnection()
+        {
+        }
+
         public async Task OnAppearing()
         {
             await GetDetail();

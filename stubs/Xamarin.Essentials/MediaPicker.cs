@@ -32,7 +32,7 @@ namespace Xamarin.Essentials
             if (picker == null)
                 return null;
 
-            var path = await picker(kind).ConfigureAwait(false);
+            var path = await picker(kind);
             return string.IsNullOrEmpty(path) ? null : new FileResult(path);
         }
     }
