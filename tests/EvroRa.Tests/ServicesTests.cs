@@ -20,7 +20,7 @@ namespace EvroRa.Tests
         [Fact]
         public async Task ASubmittedClaimStandsInTheClaimsList()
         {
-            _ = TestServer.Url;
+            TestServer.Start();
             var user = await TestServer.SignInAsync("alex.rivera", "Sunrise2024");
             var dataService = new DataService();
             var claims = new ClaimService(dataService);
@@ -44,7 +44,7 @@ namespace EvroRa.Tests
         [Fact]
         public async Task AnAnswerForAnUnknownSessionTellsTheScreenToSignOut()
         {
-            _ = TestServer.Url;
+            TestServer.Start();
             var user = await TestServer.SignInAsync("alex.rivera", "Sunrise2024");
             user.SessionID = "expired";
 
@@ -59,7 +59,7 @@ namespace EvroRa.Tests
         [Fact]
         public async Task ActivatingACardChangesItsStatus()
         {
-            _ = TestServer.Url;
+            TestServer.Start();
             var user = await TestServer.SignInAsync("alex.rivera", "Sunrise2024");
             var service = new PaymentcardService();
             var inactive = (await service.GetCardList(Command<BaseCommand>(user))).Response.Cards.First(card => card.Status == -1);

@@ -29,15 +29,14 @@ namespace EvroRa.Tests
         {
             lock (_lock)
             {
-                if (_initialized)
-                {
-                    return;
-                }
-
+                // Set each time: a test that started the phone may have put its own in place.
                 Device.PlatformServices = new PlatformServices();
                 Device.SetIdiom(TargetIdiom.Phone);
-                DependencyService.Register<ISystemResourcesProvider, SystemResources>();
-                _initialized = true;
+                if (!_initialized)
+                {
+                    DependencyService.Register<ISystemResourcesProvider, SystemResources>();
+                    _initialized = true;
+                }
             }
         }
 

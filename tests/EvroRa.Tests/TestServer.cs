@@ -10,21 +10,24 @@ using Newtonsoft.Json;
 namespace EvroRa.Tests
 {
     /// <summary>
-    /// The stand-in server, started once in-process on a free loopback port, with the app's
+    /// The stand-in server, started in-process on a free loopback port, with the app's
     /// AppConfig.Url pointed at it through EVRORA_SERVER_URL.
     /// </summary>
     public static class TestServer
     {
-        private static readonly Lazy<string> _url = new Lazy<string>(() =>
+        /// <summary>
+        /// Starts a server with fresh state from the seed and points the app at it.
+        /// </summary>
+        public static string Start()
         {
             TestPlatform.Init();
-            var url = ServerHost.Start("http://127.0.0.1:0").Urls.First();
-            Environment.SetEnvironmentVariable("EVRORA_SERVER_URL", url);
+            Url = ServerHost.Start("http://127.0.0.1:0").Urls.First();
+            Environment.SetEnvironmentVariable("EVRORA_SERVER_URL", Url);
             AppConfig.SetAppEnvironment(AppConfig.Environment);
-            return url;
-        });
+            return Url;
+        }
 
-        public static string Url => _url.Value;
+        public static string Url { get; private set; }
 
         /// <summary>
         /// Signs in on the server's sign-in page as the web view would, and reads the callback
