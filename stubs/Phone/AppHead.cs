@@ -11,6 +11,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using EvroRa.Dependencies;
+using EvroRa.Helpers;
 using EvroRa.Interfaces;
 using EvroRa.Services;
 using EvroRa.Services.Interface;
@@ -26,6 +27,7 @@ namespace EvroRa.Phone
 
         partial void StartApp(ref bool started)
         {
+            Globals.SetGlobals(new PhoneGlobals());
             AppBootstrap.Init();
             BootstrapBase.Init();
             RegisterPlatform();
@@ -153,6 +155,11 @@ namespace EvroRa.Phone
             }
 
             string Full(string path) => Path.IsPathRooted(path) ? path : Path.Combine(_phone.DataDirectory, path);
+        }
+
+        /// <summary>The device facts the platform head hands the app; the defaults fit this phone.</summary>
+        sealed class PhoneGlobals : CommonGlobals
+        {
         }
     }
 }
