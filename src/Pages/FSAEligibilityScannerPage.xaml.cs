@@ -372,11 +372,9 @@ namespace EvroRa.Pages
 
         private void SubmitButton_Clicked(object sender, EventArgs e)
         {
-            // The null-conditional chain gives null when ScanValue is null, so the red placeholder
-            // warning appears only for an empty string. The placeholder is visible only while the
-            // entry is empty. SubmitCommand runs in every case, so any other validation belongs to
-            // the command.
-            if(viewModel?.ScanValue?.Length == 0)
+            // The placeholder is visible only while the entry is empty. SubmitCommand runs in
+            // every case, so any other validation belongs to the command.
+            if(string.IsNullOrEmpty(viewModel?.ScanValue))
             {
                 scanEntry.Placeholder = EvroRa.Resources.Strings.RequestFSACode;
                 scanEntry.PlaceholderColor = EvroRa.Resources.Colors.SynevanRedError;

@@ -1545,6 +1545,7 @@ namespace EvroRa.ViewModel
                             HSACash = cashBalance,
                             HasInvestments = hasInvestment,
                             IsHSA = hsa,
+                            HasFSA = account.IsFSA(),
                             Name = string.Format(Resources.Strings.AvailableBalance,
                             accountService.CurrentUser.FirstName, $"{account.AccountName} ({account.GetStatusDescription()})")
                             .Replace("\n", ""),
@@ -1942,6 +1943,7 @@ namespace EvroRa.ViewModel
                     Spend = string.Empty,
                     HasInvestments = hasInvestmentBalance,
                     IsHSA = hsa,
+                    HasFSA = accountOverview.IsFSA(),
                     HSACash = hsaCash,
                     AvailabletoSpend = availableToSpend,
                     Name = name,

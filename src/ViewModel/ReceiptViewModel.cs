@@ -333,13 +333,13 @@ namespace EvroRa.ViewModel
         async Task Upload()
         {
             var result = await Page.DisplayActionSheet(Strings.AddDocument, Strings.CancelMinus, null, Strings.TakePhoto, Strings.PickPhoto, Strings.Documents);
-            // Only the Camera and UploadPhoto results start a media pick; any other choice does
+            // Only the TakePhoto and PickPhoto results start a media pick; any other choice does
             // nothing.
-            if (result == Strings.Camera)
+            if (result == Strings.TakePhoto)
             {
                 await _mediaService.GetMediaAsync(MediaOptions.TakePhoto);
             }
-            else if (result == Strings.UploadPhoto)
+            else if (result == Strings.PickPhoto)
             {
                 await _mediaService.GetMediaAsync(MediaOptions.PickPhoto);
             }

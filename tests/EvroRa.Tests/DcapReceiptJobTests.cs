@@ -1,0 +1,100 @@
+using System.IO;
+using EvroRa.Resources;
+using Xunit;
+
+namespace EvroRa.Tests
+{
+    /// <summary>
+    /// Issue 10's jobs, run on the stand-in phone as a member does them: dependent-care
+    /// certification, the FSA eligibility scanner and the receipt folder.
+    /// </summary>
+    [Collection(nameof(TestPlatform))]
+    public class DcapReceiptJobTests
+    {
+        /// <summary>alex.rivera on the dashboard, the alert and the marketing popup dismissed.</summary>
+        static Phone.Phone SignedIn()
+        {
+            var phone = TestPhone.Start();
+            phone.SignIn("alex.rivera", "Sunrise2024");
+            phone.Run("tap CANCEL");
+            phone.Run("ok");
+            phone.Run("tap Thanks, Got It");
+            return phone;
+        }
+
+        static string Run(Phone.Phone phone, params string[] commands)
+        {
+            var screen = "";
+            foreach (var command in commands) screen = phone.Run(command);
+            return screen;
+        }
+
+        [Fact]
+        public void DependentCareClaimIsCertifiedAndTheSignedAgreementStandsWithIt()
+        {
+            var phone = SignedIn();
+            Run(phone, "tap Claim Status", "tap Little Acorns", "tap eCertify Claim", "pick 11 Illinois",
+                "type AddressLine1TextBox 44 Oak Street", "type CityTextBox Springfield", "type ZipCode 6270", "type ProviderTextBox care@acorns.example");
+
+            Assert.Contains(Strings.FillProviderDetails, phone.Run("tap Next"));
+            Assert.Contains("IL", Run(phone, "ok", "type ZipCode 62704", "tap Next"));
+            Assert.Contains(Strings.SignDCAP, Run(phone, "tap Next", "tap Next"));
+            Assert.Contains(Strings.TypeProviderName, Run(phone, "ok", "tap blank", "tap Next"));
+            Assert.Contains(Strings.SignedSuccesfully, Run(phone, "ok", "type SignersNameTextBox Pat Acorn", "tap Next", "tap Confirm"));
+
+            Assert.Contains(string.Format(Strings.DocumentsCounter, 2), Run(phone, "ok", "back", "tap Little Acorns"));
+        }
+
+        [Fact]
+        public void ScannerFromSettingsGivesVerdictsForCodesAndNames()
+        {
+            var phone = SignedIn();
+            Run(phone, "tap MenuButton", "tap FSA Eligibility Scanner");
+
+            Assert.Contains(Strings.RequestFSACode, phone.Run("tap Submit"));
+            Assert.Contains(Strings.ProductEligible, Run(phone, "type 2 099900000017", "tap Submit"));
+            Assert.Contains(Strings.ProductNotEligible, Run(phone, "back", "type 2 099900000048", "tap Submit"));
+            Assert.Contains("Allergy Relief Tablets", Run(phone, "back", "type 2 count", "tap Submit"));
+            Assert.Contains(Strings.ProductEligible, phone.Run("tap Allergy Relief"));
+        }
+
+        [Fact]
+        public void ScannerFromTheHomeBarcodePanelTakesAScan()
+        {
+            var phone = SignedIn();
+            Run(phone, "pick 14 3", "tap barcode", "tap Scan");
+
+            var screen = phone.Run("scan 099900000031");
+
+            Assert.Contains("Sunscreen SPF 50", screen);
+            Assert.Contains(Strings.ProductEligible, screen);
+        }
+
+        [Fact]
+        public void TakenPhotoIsSavedAsAReceiptAndListed()
+        {
+            var photo = Path.Combine(Directory.CreateTempSubdirectory().FullName, "receipt.png");
+            File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            var phone = SignedIn();
+            Run(phone, "tap MenuButton", "tap My Receipt Folder", "tap Add Document", "choose " + Strings.TakePhoto, "file " + photo, "type ReceiptFileText Pharmacy copay");
+
+            Assert.Contains(Strings.NewReceiptAdded, phone.Run("tap Save"));
+            var list = phone.Run("ok");
+            Assert.Contains("Pharmacy copay", list);
+            Assert.Contains(Strings.UploadedReceipts + " (4)", list);
+        }
+
+        [Fact]
+        public void ReceiptIsViewedThenDeleted()
+        {
+            var phone = SignedIn();
+            Run(phone, "tap MenuButton", "tap My Receipt Folder", "tap Pharmacy receipt");
+
+            Assert.Contains("opened: ", phone.Run("tap secureReceiptImageMobile"));
+            Assert.Contains(Strings.ReceiptHasBeenDeleted, Run(phone, "tap Delete", "tap Delete"));
+            var list = phone.Run("tap OK");
+            Assert.DoesNotContain("Pharmacy receipt", list);
+            Assert.Contains(Strings.UploadedReceipts + " (2)", list);
+        }
+    }
+}
