@@ -193,7 +193,7 @@ namespace EvroRa.ViewModel
 
                     case ("All"):
 
-                        string action = await Dialogs.ActionSheetAsync(Strings.ActionReqMessage, Strings.Cancel, Strings.Delete, token, Strings.Edit);
+                        string action = await Dialogs.ActionSheetAsync(Strings.ActionReqMessage, Strings.Cancel, Strings.Delete, token, Strings.Edit, Strings.Submit);
                         await SelectedEditAction(action);
                         break;
 
@@ -695,7 +695,7 @@ namespace EvroRa.ViewModel
             EditOptions = "AddDocuments";
             Resubmit = false;
 
-            // Not-submitted and filing-cabinet claims get the full Edit/Delete sheet and are
+            // Not-submitted and filing-cabinet claims get the full Edit/Submit/Delete sheet and are
             // marked for resubmission. Every other status only allows adding documents.
             string[] cannotEdit = { Strings.NotSubmittedClaimStatus, Strings.ClaimStatusFilingCabinet };
             if (cannotEdit.Contains(status))

@@ -135,7 +135,7 @@ namespace EvroRa.ViewModel
                 // Replaces NewClaim with a fresh object built from the fields; the values kept
                 // from an edited claim survive only because SavePaymentInformation copies them.
                 NewClaim = SavePaymentInformation();
-                await Navigation.PushAsync<PaymentProcessStep2ViewModel>(_navigationBarTitle);
+                await Navigation.PushAsync<PaymentProcessStep2ViewModel>((_navigationBarTitle, new ClaimPreprocessDTO()));
                 AnalyticsHelper.Track(Analytics.PageName.PaymentProcessStep2,PageName);
             }
 

@@ -648,7 +648,7 @@ namespace EvroRa.Phone
                 case Xamarin.Forms.Switch toggle: toggle.IsToggled = !toggle.IsToggled; return null;
                 case CheckBox check: check.IsChecked = !check.IsChecked; return null;
                 case RadioButton radio: radio.IsChecked = true; return null;
-                case InputView input: Focus(input, true); return null;
+                case InputView input when !input.InputTransparent: Focus(input, true); return null;
                 case SignaturePadView pad:
                     pad.AddStroke(new[] { new Point(10, 40), new Point(60, 10), new Point(110, 40), new Point(160, 10) });
                     return null;
@@ -664,7 +664,7 @@ namespace EvroRa.Phone
                     break;
             }
 
-            // Anything else: the tap goes to the nearest gesture recognizer, button or row around it.
+            // Anything else (an input-transparent field too): the tap goes to the nearest gesture recognizer, button or row around it.
             for (var e = item.Element; e != null && !(e is Page); e = e.Parent)
             {
                 if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
@@ -762,7 +762,10 @@ namespace EvroRa.Phone
         {
             if (!(item.Element is DatePicker picker)) return "it is not a date picker";
             if (date < picker.MinimumDate || date > picker.MaximumDate) return "the date must be between " + picker.MinimumDate.ToString("yyyy-MM-dd") + " and " + picker.MaximumDate.ToString("yyyy-MM-dd");
+            // As the phone's date dialog does: focus, the date, then focus leaves.
+            Focus(picker, true);
             picker.Date = date;
+            Focus(picker, false);
             return null;
         }
 
