@@ -133,10 +133,15 @@ namespace EvroRa.Phone
                     PhonePicks.RequestAdded += (s, e) => Current?.PickOpened();
                     Xamarin.Essentials.MediaPicker.Picker = PhonePicks.PickAsync;
                     Xamarin.Essentials.FilePicker.Picker = PhonePicks.PickAsync;
-                    MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(Gate, Page.AlertSignalName, (p, a) => Current?.Opened(a));
-                    MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(Gate, Page.ActionSheetSignalName, (p, a) => Current?.Opened(a));
-                    MessagingCenter.Subscribe<object, bool>(Gate, Keys.Idle, (s, on) => Current?.IdleChanged(on));
                 }
+
+                // One app a phone: an app started before on this process (a test's) no longer hears
+                // the messages of the one that starts now.
+                typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
+                    ?.Invoke(MessagingCenter.Instance, null);
+                MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(Gate, Page.AlertSignalName, (p, a) => Current?.Opened(a));
+                MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(Gate, Page.ActionSheetSignalName, (p, a) => Current?.Opened(a));
+                MessagingCenter.Subscribe<object, bool>(Gate, Keys.Idle, (s, on) => Current?.IdleChanged(on));
             }
 
             Device.PlatformServices = new PhonePlatformServices(this);

@@ -85,7 +85,7 @@ public static class Cards
             CardNumber = "XXXX-XXXX-XXXX-" + card.LastFour,
             ExpirationDate = card.Expires,
             ActivationDate = Fmt.Day(card.Activated),
-            MailDate = Fmt.Day(card.Mailed),
+            MailDate = card.Mailed.HasValue ? new DateTimeOffset(DateTime.SpecifyKind(card.Mailed.Value, DateTimeKind.Utc)).ToUnixTimeSeconds().ToString() : null,
             PinGenerationDate = Fmt.Day(card.Pin),
             CardReplacementCost = Fee,
             CardLostStolenCost = Fee,

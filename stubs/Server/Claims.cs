@@ -72,7 +72,7 @@ public static class Claims
 
     static object PersonDto(Person p) => new
     {
-        Id = p.Id, FirstName = p.FirstName, LastName = p.LastName, SSN = Fmt.Mask(p.Ssn),
+        Id = p.Id, FirstName = p.FirstName, LastName = p.LastName, SSN = p.Ssn,
         DateOfBirth = Fmt.Day(p.DateOfBirth), Relationship = p.Relationship, Gender = p.Gender,
     };
 
