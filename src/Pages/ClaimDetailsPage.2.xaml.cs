@@ -194,7 +194,7 @@ namespace EvroRa.Pages
                     DetailsLabel(AutomationID.ServiceTypeText, "ClaimServiceType"),
                     DetailsLabel(AutomationID.ClaimAmountText, "ClaimCost"),
                     DetailsLabel(AutomationID.ClaimPaidAmountText, "ClaimPaidAmount"),
-                    DetailsLabel(AutomationID.ClaimNotPaidAmountText, "ClaimNotPaidAmountText"),
+                    DetailsLabel(AutomationID.ClaimNotPaidAmountText, "ClaimNotYetPaid"),
                     accountInvoiceLabel
                 }
             };

@@ -25,6 +25,8 @@ namespace EvroRa.Services
         public NavigationService()
         {
             NavigationPage = new NavigationPage();
+            // Every pop of the stack, the back button's too, tells the popped page's view model.
+            NavigationPage.Popped += (sender, e) => (e.Page.BindingContext as BaseViewModel)?.OnPop(false);
         }
 
         /// <summary>
@@ -74,7 +76,6 @@ namespace EvroRa.Services
             var page = await NavigationPage.PopAsync();
             if (page != null)
             {
-                (page.BindingContext as BaseViewModel)?.OnPop(false);
                 CurrentViewModel?.OnRevisit(false, false);
             }
         }

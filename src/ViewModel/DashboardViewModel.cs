@@ -1699,16 +1699,11 @@ namespace EvroRa.ViewModel
                 }
             }
 
-            // The system alert is checked last, so it overrides the account message. When it is
-            // absent, this branch hides any account message just shown above.
+            // The system alert is checked last, so it overrides the account message.
             if (!string.IsNullOrEmpty(accountService.CurrentUser?.SelectedEmployer?.SystemAlertMessages))
             {
                 CustomAlertMessage = accountService.CurrentUser.SelectedEmployer.SystemAlertMessages;
                 CustomAlertIsShown = true;
-            }
-            else
-            {
-                CustomAlertIsShown = false;
             }
         }
 

@@ -178,9 +178,7 @@ namespace EvroRa.ViewModel
 		{
 			if (IsListEnabled)
 			{
-				// LoadMore increments the page here and GetFilteredList increments it again; keep
-				// both in mind when tracing page numbers.
-				CurrentPage++;
+				// GetFilteredList moves on to the next page.
 				IsLoaded = false;
 				IsNewSearch = false;
 				GetFilteredList();

@@ -147,7 +147,7 @@ namespace EvroRa.Phone
         /// <summary>
         /// Carries out one command line (tap N|text|AutomationId, type N|AutomationId TEXT,
         /// pick N ITEM, date N yyyy-MM-dd, back, ok, cancel, choose OPTION, web URL,
-        /// form NAME=VALUE ..., file PATH, scan CODE, touch yes|no, idle SECONDS, show) and
+        /// form NAME=VALUE ..., file PATH, scan CODE, touch yes|no, refresh, idle SECONDS, show) and
         /// returns the screen after the app's work has settled; a line starting "! " first says
         /// what went wrong, if something did.
         /// </summary>
@@ -553,6 +553,8 @@ namespace EvroRa.Phone
                     return Blocked(prompt) ?? WithItem(screen, rest, true, Type);
                 case "pick":
                     return Blocked(prompt) ?? WithItem(screen, rest, true, Pick);
+                case "refresh":
+                    return Blocked(prompt) ?? Pull(screen.Page);
                 case "web":
                     var web = Blocked(prompt) == null ? CurrentWebView(screen) : null;
                     if (web == null) return Blocked(prompt) ?? "no web view is on the screen";
@@ -564,7 +566,7 @@ namespace EvroRa.Phone
                     return Browser.Submit(view, Regex.Matches(rest, @"([^\s=]+)=(""[^""]*""|\S*)").Cast<Match>()
                         .ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value.Trim('"')));
                 default:
-                    return "unknown command: " + verb + " (tap, type, pick, date, back, ok, cancel, choose, web, form, file, scan, touch, idle, show, quit)";
+                    return "unknown command: " + verb + " (tap, type, pick, date, back, ok, cancel, choose, web, form, file, scan, touch, refresh, idle, show, quit)";
             }
         }
 
@@ -711,6 +713,25 @@ namespace EvroRa.Phone
             }
 
             return "nothing happens";
+        }
+
+        /// <summary>A finger pulls down the first list on the screen that refreshes so.</summary>
+        static string Pull(Element element)
+        {
+            if (element == null || element is VisualElement visual && !visual.IsVisible) return "nothing on the screen refreshes";
+            switch (element)
+            {
+                case ListView list when list.IsPullToRefreshEnabled:
+                    list.BeginRefresh();
+                    return null;
+                case RefreshView refresh when refresh.IsEnabled:
+                    refresh.IsRefreshing = true;
+                    return null;
+            }
+
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                if (Pull(child) == null) return null;
+            return "nothing on the screen refreshes";
         }
 
         /// <summary>Types into an entry or editor as a keyboard does: focus, the text, then focus leaves.</summary>

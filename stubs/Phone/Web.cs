@@ -1,7 +1,8 @@
 // The stand-in phone (stubs/Phone): the phone's web view engine. It loads the stand-in server's
 // pages for the app's WebViews (keeping cookies, raising Navigating and Navigated for each hop
 // as Android's renderer does), submits their forms, answers EvaluateJavaScriptAsync about the
-// page, and turns pages into text; any other address can't be reached. It also writes PDFs.
+// page, and turns pages into text; it opens the phone's own files (a PDF shows its text); any
+// other address can't be reached. It also writes PDFs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -133,6 +134,13 @@ namespace EvroRa.Phone
                 webView.SendNavigating(navigating);
                 if (navigating.Cancel || generation != page.Generation) return;
 
+                if (LocalFile(url) is string file)
+                {
+                    page.Show(url, FileHtml(file));
+                    Arrived(webView, page, url, WebNavigationResult.Success);
+                    return;
+                }
+
                 if (!IsServer(url))
                 {
                     page.Show(url, "<html><body><h1>This site can't be reached</h1><p>" + WebUtility.HtmlEncode(url) + "</p></body></html>");
@@ -193,6 +201,30 @@ namespace EvroRa.Phone
             var server = _phone.ServerUrl?.TrimEnd('/');
             return !string.IsNullOrEmpty(server) && url != null
                 && (url.Equals(server, StringComparison.OrdinalIgnoreCase) || url.StartsWith(server + "/", StringComparison.OrdinalIgnoreCase) || url.StartsWith(server + "?", StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The path of a file on the phone that the address names (a path or file://), or null.</summary>
+        static string LocalFile(string url)
+        {
+            var path = url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url;
+            return path != null && System.IO.Path.IsPathRooted(path) && System.IO.File.Exists(path) ? path : null;
+        }
+
+        /// <summary>A file as the web view shows it: a PDF's page count and text runs, an HTML page, else its name.</summary>
+        static string FileHtml(string path)
+        {
+            var bytes = System.IO.File.ReadAllBytes(path);
+            var name = WebUtility.HtmlEncode(System.IO.Path.GetFileName(path));
+            var latin = Encoding.Latin1.GetString(bytes);
+            if (latin.StartsWith("%PDF"))
+            {
+                var pages = Regex.Matches(latin, @"/Type\s*/Page\b").Count;
+                var text = Regex.Matches(latin, @"\(((?:\\.|[^\\)])*)\)\s*Tj").Cast<Match>()
+                    .Select(m => "<p>" + WebUtility.HtmlEncode(Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1")) + "</p>");
+                return "<html><body><p>PDF " + name + ", " + pages + (pages == 1 ? " page" : " pages") + "</p>" + string.Concat(text) + "</body></html>";
+            }
+
+            return Regex.IsMatch(path, @"\.html?$", RegexOptions.IgnoreCase) ? Encoding.UTF8.GetString(bytes) : "<html><body><p>" + name + "</p></body></html>";
         }
 
         static string Absolute(string pageUrl, string url)

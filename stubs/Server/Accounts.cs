@@ -134,7 +134,7 @@ public static class Accounts
         AccountTypeId = a.TypeId,
         AccountType = a.Type,
         AccountStatus = a.Status,
-        AccountMessages = "",
+        AccountMessages = a.Messages,
         PlanYear = string.IsNullOrEmpty(a.PlanYear) ? DateTime.Today.Year.ToString() : a.PlanYear,
         AccountBalance = a.Balance,
         AvailabletoSpend = a.Balance,
@@ -144,14 +144,14 @@ public static class Accounts
         InvestmentStatus = a.Investment.HasValue ? 1 : -1,
         TotalAccountValue = a.Balance + (a.Investment ?? 0),
         TotalYTDContributions = a.Ytd,
-        AdvanceAvailableBalance = (decimal?)null,
-        AmountOwed = 0m,
+        AdvanceAvailableBalance = a.Advance,
+        AmountOwed = a.Owed,
         RolloverBalance = 0m,
-        HasLinkedAccount = false,
-        LinkedAccountId = "",
-        LinkedAccountName = "",
+        HasLinkedAccount = a.Linked != null,
+        LinkedAccountId = a.Linked?.Id ?? "",
+        LinkedAccountName = a.Linked?.Name ?? "",
         OfferingName = a.Kind,
-        AccountStage = (int?)null,
+        AccountStage = a.Stage,
         GracePeriod = false,
     };
 
@@ -168,11 +168,11 @@ public static class Accounts
         return Ok(new { AccountsDetails = rows });
     }
 
-    /// <summary>detailhistory: one account or all, AdvancedFilter, 1-based pages; no hits ⇒ resultStatus "N".</summary>
+    /// <summary>detailhistory: one account (a linked one too) or all, AdvancedFilter, 1-based pages; no hits ⇒ resultStatus "N".</summary>
     static object History(Call c)
     {
         var id = c.Str("SavingsAccountId");
-        var q = c.Job.Accounts.Where(a => string.IsNullOrEmpty(id) || a.Id == id).SelectMany(a => a.Transactions);
+        var q = (string.IsNullOrEmpty(id) ? c.Job.Accounts : c.Job.Accounts.Concat(c.Job.Accounts.Select(a => a.Linked).Where(l => l != null)).Where(a => a.Id == id)).SelectMany(a => a.Transactions);
         var f = c.Obj("AdvancedFilter");
         var sort = Str(f, "SortOrder")?.ToUpperInvariant();
         var type = Str(f, "TransactionType")?.ToUpperInvariant();

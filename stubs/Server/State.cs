@@ -90,10 +90,14 @@ public sealed class Job
 
 public sealed class Account
 {
-    public string Id, Name, Kind, Type, Status = "Active", PlanYear, Description = "";
+    public string Id, Name, Kind, Type, Status = "Active", PlanYear, Description = "", Messages = "";
     public int TypeId;
     public decimal Balance, Ytd;
-    public decimal? Investment;
+    public decimal? Investment, Advance;
+    public decimal Owed;
+    public int? Stage;
+    /// <summary>The HSA On-Demand (advance) account linked to this one: its id, name and transactions.</summary>
+    public Account Linked;
     public List<Txn> Transactions = new();
 }
 

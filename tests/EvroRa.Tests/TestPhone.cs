@@ -7,9 +7,9 @@ namespace EvroRa.Tests
     /// </summary>
     public static class TestPhone
     {
-        public static Phone.Phone Start()
+        public static Phone.Phone Start(string dataFile = null)
         {
-            var url = TestServer.Start();
+            var url = TestServer.Start(dataFile);
             var phone = new Phone.Phone();
             phone.Start(url, Directory.CreateTempSubdirectory().FullName);
             return phone;

@@ -16,12 +16,13 @@ namespace EvroRa.Tests
     public static class TestServer
     {
         /// <summary>
-        /// Starts a server with fresh state from the seed and points the app at it.
+        /// Starts a server with fresh state from the seed (or <paramref name="dataFile"/>) and
+        /// points the app at it.
         /// </summary>
-        public static string Start()
+        public static string Start(string dataFile = null)
         {
             TestPlatform.Init();
-            Url = ServerHost.Start("http://127.0.0.1:0").Urls.First();
+            Url = ServerHost.Start("http://127.0.0.1:0", dataFile).Urls.First();
             Environment.SetEnvironmentVariable("EVRORA_SERVER_URL", Url);
             AppConfig.SetAppEnvironment(AppConfig.Environment);
             return Url;
