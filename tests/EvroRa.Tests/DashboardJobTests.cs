@@ -172,6 +172,18 @@ namespace EvroRa.Tests
             Assert.Contains("DashboardPage", phone.Run("tap 3"));
         }
 
+        [Fact]
+        public void CoverageOpensTheOutsideSiteAndReturnsHome()
+        {
+            var phone = TestPhone.Start();
+            Dashboard(phone);
+
+            Assert.Contains(Resources.Strings.YouAreNowLeavingSOLTETIXMessage, phone.Run("tap Coverage"));
+            var home = phone.Run("choose " + Resources.Strings.ImSureLabel);
+            Assert.Contains("DashboardPage \"Home\"", home);
+            Assert.Contains("opened in the browser: " + AppConfig.SOLTETIXUrl, home);
+        }
+
         /// <summary>Signs alex.rivera in and dismisses the commuter notice and the marketing popup.</summary>
         static string Dashboard(Phone.Phone phone, bool signedIn = false)
         {
