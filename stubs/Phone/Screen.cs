@@ -254,6 +254,10 @@ namespace EvroRa.Phone
                     }
 
                     break;
+                case Image photo when photo.Source is FileImageSource file && System.IO.Path.IsPathRooted(file.File):
+                    // A picture from a file on the phone (a photo, a document), not one of the app's own.
+                    Add("image", file.File, null, photo);
+                    return;
             }
 
             if (element is View tapView && tapView is Layout && HasTap(tapView) && !HasText(tapView))
