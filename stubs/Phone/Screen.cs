@@ -166,10 +166,6 @@ namespace EvroRa.Phone
                 foreach (var child in tabs.Children)
                     Add("tab", (child == tabs.CurrentPage ? "*" : "") + child.Title, child.Title, tabs, child);
 
-            // The navigation bar's own view (NavigationPage.TitleView) of the page shown.
-            var titleView = NavigationPage.GetTitleView(page);
-            if (titleView != null) Walk(titleView);
-
             Walk(page);
         }
 
