@@ -99,6 +99,8 @@ namespace EvroRa.Phone
             StartPlatform(serverUrl, dataDir);
             using (MainThread.Enter())
             {
+                // A phone started anew shows no popup left open by the app it ran before.
+                PopupNavigation.Instance.PopAllAsync(false);
                 var started = false;
                 StartApp(ref started);
                 AppStarted = started;

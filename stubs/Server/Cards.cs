@@ -85,7 +85,8 @@ public static class Cards
             CardNumber = "XXXX-XXXX-XXXX-" + card.LastFour,
             ExpirationDate = card.Expires,
             ActivationDate = Fmt.Day(card.Activated),
-            MailDate = Fmt.Day(card.Mailed),
+            // The old card page reads the mailing date as Unix seconds.
+            MailDate = card.Mailed.HasValue ? new DateTimeOffset(card.Mailed.Value.Date, TimeSpan.Zero).ToUnixTimeSeconds().ToString() : null,
             PinGenerationDate = Fmt.Day(card.Pin),
             CardReplacementCost = Fee,
             CardLostStolenCost = Fee,
