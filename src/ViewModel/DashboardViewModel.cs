@@ -1289,6 +1289,7 @@ namespace EvroRa.ViewModel
             // This dereferences EmployerSettings before the null check below. A null
             // EmployerSettings throws here.
             ShouldShowReimburseMyself = !accountService.EmployerSettings.DisableReimburseMyself;
+            RegisterHandlesForInactivity();
             // The "Idle" message is sent only while the saved flag is false. After that, the flag
             // is stored so later dashboards skip it.
             if (!SettingsHelper.GetSettingsBoolean("Idle"))

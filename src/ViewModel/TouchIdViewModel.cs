@@ -24,11 +24,9 @@ namespace EvroRa.ViewModel
         private async Task Cancel()
         {
             CancelCommand.CanRun = false;
-            // The token is read before local biometric data is disabled, so it can still be sent
-            // for deletion on the server.
-            var touchIdToken = AppHelper.GetTouchIdToken();
+            // The token the server issued at this sign-in is declined: deleted on the server too.
             AppHelper.DisableTouchId();
-            await accountService.DeleteTouchIdToken(touchIdToken);
+            await accountService.DeleteTouchIdToken(_touchIdToken);
 
             await Navigation.PushAsync<DashboardViewModel>(new { previousPage = PageName }, Device.RuntimePlatform != Device.Android);
             AnalyticsHelper.Track(UserTapped.CancelTouchId, PageName);

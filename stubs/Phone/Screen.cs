@@ -158,6 +158,10 @@ namespace EvroRa.Phone
             foreach (var item in chain.SelectMany(p => p.ToolbarItems))
                 Add("toolbar", item.Text, item.Text, item, item);
 
+            // The navigation bar shows the page's own title view.
+            var titleView = NavigationPage.GetTitleView(page);
+            if (titleView != null) Walk(titleView);
+
             foreach (var tabs in chain.OfType<TabbedPage>())
                 foreach (var child in tabs.Children)
                     Add("tab", (child == tabs.CurrentPage ? "*" : "") + child.Title, child.Title, tabs, child);
