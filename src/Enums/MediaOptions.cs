@@ -1,11 +1,12 @@
 namespace EvroRa.Enums
 {
     /// <summary>
-    /// Where IMediaService gets a picture from: the camera or the photo library.
+    /// Where IMediaService gets a receipt from: the camera, the photo library or the phone's files.
     /// </summary>
     public enum MediaOptions
     {
         TakePhoto,
-        PickPhoto
+        PickPhoto,
+        PickDocument
     }
 }

@@ -7,7 +7,7 @@ using Xamarin.Essentials;
 namespace EvroRa.Services
 {
     /// <summary>
-    /// Gets a receipt picture from the camera or the phone's photos and opens it for upload.
+    /// Gets a receipt from the camera, the phone's photos or its files and opens it for upload.
     /// </summary>
     public class MediaService : IMediaService
     {
@@ -23,9 +23,11 @@ namespace EvroRa.Services
         /// </summary>
         public async Task GetMediaAsync(MediaOptions option)
         {
-            var photo = option == MediaOptions.TakePhoto ? await MediaPicker.CapturePhotoAsync() : await MediaPicker.PickPhotoAsync();
-            if (photo != null)
-                await _navigationService.PushAsync<UploadReceiptViewModel>(photo.FullPath);
+            var file = option == MediaOptions.TakePhoto ? await MediaPicker.CapturePhotoAsync()
+                : option == MediaOptions.PickPhoto ? await MediaPicker.PickPhotoAsync()
+                : await FilePicker.PickAsync();
+            if (file != null)
+                await _navigationService.PushAsync<UploadReceiptViewModel>(file.FullPath);
         }
     }
 }

@@ -333,8 +333,7 @@ namespace EvroRa.ViewModel
         async Task Upload()
         {
             var result = await Page.DisplayActionSheet(Strings.AddDocument, Strings.CancelMinus, null, Strings.TakePhoto, Strings.PickPhoto, Strings.Documents);
-            // Only the TakePhoto and PickPhoto results start a media pick; any other choice does
-            // nothing.
+            // Each choice starts its pick; cancelling the sheet does nothing.
             if (result == Strings.TakePhoto)
             {
                 await _mediaService.GetMediaAsync(MediaOptions.TakePhoto);
@@ -342,6 +341,10 @@ namespace EvroRa.ViewModel
             else if (result == Strings.PickPhoto)
             {
                 await _mediaService.GetMediaAsync(MediaOptions.PickPhoto);
+            }
+            else if (result == Strings.Documents)
+            {
+                await _mediaService.GetMediaAsync(MediaOptions.PickDocument);
             }
         }
 

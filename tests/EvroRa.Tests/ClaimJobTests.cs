@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using EvroRa.ViewModel;
 using Xamarin.Forms;
@@ -24,10 +22,6 @@ namespace EvroRa.Tests
             // A fresh app process starts without a claim in progress.
             PaymentProcessStep1ViewModel.NewClaim = null;
             PaymentProcessStep2ViewModel.ClaimDocsList = null;
-            // Nor with an earlier app's dashboards reloading claims with their old sessions.
-            var subscriptions = (IDictionary)typeof(MessagingCenter).GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MessagingCenter.Instance);
-            foreach (var key in subscriptions.Keys.Cast<Tuple<string, Type, Type>>().Where(k => k.Item1 == Keys.ReloadClaimsList).ToList())
-                subscriptions.Remove(key);
             var phone = TestPhone.Start();
             phone.SignIn("alex.rivera", "Sunrise2024");
             Do(phone, "tap CANCEL", "ok", "tap Thanks, Got It");

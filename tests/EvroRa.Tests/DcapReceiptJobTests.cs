@@ -70,13 +70,15 @@ namespace EvroRa.Tests
             Assert.Contains(Strings.ProductEligible, screen);
         }
 
-        [Fact]
-        public void TakenPhotoIsSavedAsAReceiptAndListed()
+        [Theory]
+        [InlineData(nameof(Strings.TakePhoto), "receipt.png")]
+        [InlineData(nameof(Strings.Documents), "receipt.pdf")]
+        public void TakenPhotoOrPickedDocumentIsSavedAsAReceiptAndListed(string choice, string fileName)
         {
-            var photo = Path.Combine(Directory.CreateTempSubdirectory().FullName, "receipt.png");
-            File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, fileName);
+            File.WriteAllBytes(file, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
             var phone = SignedIn();
-            Run(phone, "tap MenuButton", "tap My Receipt Folder", "tap Add Document", "choose " + Strings.TakePhoto, "file " + photo, "type ReceiptFileText Pharmacy copay");
+            Run(phone, "tap MenuButton", "tap My Receipt Folder", "tap Add Document", "choose " + Strings.ResourceManager.GetString(choice), "file " + file, "type ReceiptFileText Pharmacy copay");
 
             Assert.Contains(Strings.NewReceiptAdded, phone.Run("tap Save"));
             var list = phone.Run("ok");
