@@ -23,8 +23,6 @@ namespace EvroRa.Phone
 {
     public partial class Phone
     {
-        static partial void HasApp(ref bool builtIn) => builtIn = true;
-
         partial void StartApp(ref bool started)
         {
             Globals.SetGlobals(new PhoneGlobals());

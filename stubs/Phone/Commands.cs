@@ -49,9 +49,6 @@ namespace EvroRa.Phone
         /// <summary>The phone started last.</summary>
         public static Phone Current { get; private set; }
 
-        /// <summary>True when this build of the phone holds the app's start (AppHead.cs).</summary>
-        public static bool AppBuiltIn { get { var builtIn = false; HasApp(ref builtIn); return builtIn; } }
-
         /// <summary>The phone's main thread.</summary>
         public MainThread MainThread => SharedMainThread;
 
@@ -799,10 +796,9 @@ namespace EvroRa.Phone
 
         static DateTime ParseDate(string text) => DateTime.ParseExact(text.Trim(), "yyyy-MM-dd", CultureInfo.InvariantCulture);
 
-        /// <summary>The app's start (AppHead.cs): false when this build holds no app.</summary>
+        /// <summary>The app's start (AppHead.cs).</summary>
         partial void StartApp(ref bool started);
 
-        static partial void HasApp(ref bool builtIn);
 
         /// <summary>The app's idle timeout (AppHead.cs), when IdleTimeout is not set.</summary>
         partial void AppIdleTimeout(ref TimeSpan? timeout);

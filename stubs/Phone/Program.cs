@@ -28,7 +28,6 @@ namespace EvroRa.Phone
             if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("EVRORA_SERVER_URL"))) server = null;
             var phone = new Phone();
             phone.Start(server, data);
-            if (!Phone.AppBuiltIn) Console.WriteLine("(this build of the phone holds no app: src/ does not compile App yet)");
             Console.Write(phone.Show());
 
             var lines = new BlockingCollection<string>();
