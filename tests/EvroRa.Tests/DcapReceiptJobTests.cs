@@ -11,58 +11,40 @@ namespace EvroRa.Tests
     [Collection(nameof(TestPlatform))]
     public class DcapReceiptJobTests
     {
-        /// <summary>alex.rivera on the dashboard, the alert and the marketing popup dismissed.</summary>
-        static Phone.Phone SignedIn()
-        {
-            var phone = TestPhone.Start();
-            phone.SignIn("alex.rivera", "Sunrise2024");
-            phone.Run("tap CANCEL");
-            phone.Run("ok");
-            phone.Run("tap Thanks, Got It");
-            return phone;
-        }
-
-        static string Run(Phone.Phone phone, params string[] commands)
-        {
-            var screen = "";
-            foreach (var command in commands) screen = phone.Run(command);
-            return screen;
-        }
-
         [Fact]
         public void DependentCareClaimIsCertifiedAndTheSignedAgreementStandsWithIt()
         {
-            var phone = SignedIn();
-            Run(phone, "tap Claim Status", "tap Little Acorns", "tap eCertify Claim", "pick 11 Illinois",
+            var phone = TestPhone.AlexOnDashboard();
+            phone.Do("tap Claim Status", "tap Little Acorns", "tap eCertify Claim", "pick 11 Illinois",
                 "type AddressLine1TextBox 44 Oak Street", "type CityTextBox Springfield", "type ZipCode 6270", "type ProviderTextBox care@acorns.example");
 
             Assert.Contains(Strings.FillProviderDetails, phone.Run("tap Next"));
-            Assert.Contains("IL", Run(phone, "ok", "type ZipCode 62704", "tap Next"));
-            Assert.Contains(Strings.SignDCAP, Run(phone, "tap Next", "tap Next"));
-            Assert.Contains(Strings.TypeProviderName, Run(phone, "ok", "tap blank", "tap Next"));
-            Assert.Contains(Strings.SignedSuccesfully, Run(phone, "ok", "type SignersNameTextBox Pat Acorn", "tap Next", "tap Confirm"));
+            Assert.Contains("IL", phone.Do("ok", "type ZipCode 62704", "tap Next"));
+            Assert.Contains(Strings.SignDCAP, phone.Do("tap Next", "tap Next"));
+            Assert.Contains(Strings.TypeProviderName, phone.Do("ok", "tap blank", "tap Next"));
+            Assert.Contains(Strings.SignedSuccesfully, phone.Do("ok", "type SignersNameTextBox Pat Acorn", "tap Next", "tap Confirm"));
 
-            Assert.Contains(string.Format(Strings.DocumentsCounter, 2), Run(phone, "ok", "back", "tap Little Acorns"));
+            Assert.Contains(string.Format(Strings.DocumentsCounter, 2), phone.Do("ok", "back", "tap Little Acorns"));
         }
 
         [Fact]
         public void ScannerFromSettingsGivesVerdictsForCodesAndNames()
         {
-            var phone = SignedIn();
-            Run(phone, "tap MenuButton", "tap FSA Eligibility Scanner");
+            var phone = TestPhone.AlexOnDashboard();
+            phone.Do("tap MenuButton", "tap FSA Eligibility Scanner");
 
             Assert.Contains(Strings.RequestFSACode, phone.Run("tap Submit"));
-            Assert.Contains(Strings.ProductEligible, Run(phone, "type 2 099900000017", "tap Submit"));
-            Assert.Contains(Strings.ProductNotEligible, Run(phone, "back", "type 2 099900000048", "tap Submit"));
-            Assert.Contains("Allergy Relief Tablets", Run(phone, "back", "type 2 count", "tap Submit"));
+            Assert.Contains(Strings.ProductEligible, phone.Do("type 2 099900000017", "tap Submit"));
+            Assert.Contains(Strings.ProductNotEligible, phone.Do("back", "type 2 099900000048", "tap Submit"));
+            Assert.Contains("Allergy Relief Tablets", phone.Do("back", "type 2 count", "tap Submit"));
             Assert.Contains(Strings.ProductEligible, phone.Run("tap Allergy Relief"));
         }
 
         [Fact]
         public void ScannerFromTheHomeBarcodePanelTakesAScan()
         {
-            var phone = SignedIn();
-            Run(phone, "pick 14 3", "tap barcode", "tap Scan");
+            var phone = TestPhone.AlexOnDashboard();
+            phone.Do("pick 14 3", "tap barcode", "tap Scan");
 
             var screen = phone.Run("scan 099900000031");
 
@@ -77,8 +59,8 @@ namespace EvroRa.Tests
         {
             var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, fileName);
             File.WriteAllBytes(file, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-            var phone = SignedIn();
-            Run(phone, "tap MenuButton", "tap My Receipt Folder", "tap Add Document", "choose " + Strings.ResourceManager.GetString(choice), "file " + file, "type ReceiptFileText Pharmacy copay");
+            var phone = TestPhone.AlexOnDashboard();
+            phone.Do("tap MenuButton", "tap My Receipt Folder", "tap Add Document", "choose " + Strings.ResourceManager.GetString(choice), "file " + file, "type ReceiptFileText Pharmacy copay");
 
             Assert.Contains(Strings.NewReceiptAdded, phone.Run("tap Save"));
             var list = phone.Run("ok");
@@ -89,11 +71,11 @@ namespace EvroRa.Tests
         [Fact]
         public void ReceiptIsViewedThenDeleted()
         {
-            var phone = SignedIn();
-            Run(phone, "tap MenuButton", "tap My Receipt Folder", "tap Pharmacy receipt");
+            var phone = TestPhone.AlexOnDashboard();
+            phone.Do("tap MenuButton", "tap My Receipt Folder", "tap Pharmacy receipt");
 
             Assert.Contains("opened: ", phone.Run("tap secureReceiptImageMobile"));
-            Assert.Contains(Strings.ReceiptHasBeenDeleted, Run(phone, "tap Delete", "tap Delete"));
+            Assert.Contains(Strings.ReceiptHasBeenDeleted, phone.Do("tap Delete", "tap Delete"));
             var list = phone.Run("tap OK");
             Assert.DoesNotContain("Pharmacy receipt", list);
             Assert.Contains(Strings.UploadedReceipts + " (2)", list);

@@ -22,10 +22,7 @@ namespace EvroRa.Tests
                 phone.Run("tap Save");
             }
 
-            phone.SignIn("alex.rivera", "Sunrise2024");
-            phone.Run("tap CANCEL");
-            phone.Run("ok");
-            phone.Run("tap Thanks, Got It");
+            TestPhone.AlexOnDashboard(phone);
             Assert.Contains("SettingsPage", phone.Run("tap MenuButton"));
             return phone;
         }

@@ -22,12 +22,7 @@ namespace EvroRa.Tests
         /// <summary>Signs alex.rivera in, answers the biometric offer (CANCEL or Accept) and closes the dashboard's first alert and popup.</summary>
         static Phone.Phone OnDashboard(string biometrics = "CANCEL")
         {
-            var phone = TestPhone.Start();
-            phone.SignIn("alex.rivera", "Sunrise2024");
-            phone.Run("tap " + biometrics);
-            phone.Run("ok");
-            phone.Run("tap Thanks, Got It");
-            return phone;
+            return TestPhone.AlexOnDashboard(biometrics: biometrics);
         }
 
         [Fact]

@@ -23,5 +23,25 @@ namespace EvroRa.Tests
             phone.Run("tap Sign In");
             return phone.Run($"form username={userName} password={password}");
         }
+
+        /// <summary>
+        /// Signs alex.rivera in on a started phone (a new one when none is given), answers the
+        /// biometric offer and closes the first dashboard's alert and marketing popup.
+        /// </summary>
+        public static Phone.Phone AlexOnDashboard(Phone.Phone phone = null, string biometrics = "CANCEL")
+        {
+            phone ??= Start();
+            phone.SignIn("alex.rivera", "Sunrise2024");
+            phone.Do("tap " + biometrics, "ok", "tap Thanks, Got It");
+            return phone;
+        }
+
+        /// <summary>Runs the commands; the screen after the last one.</summary>
+        public static string Do(this Phone.Phone phone, params string[] commands)
+        {
+            var screen = "";
+            foreach (var command in commands) screen = phone.Run(command);
+            return screen;
+        }
     }
 }
