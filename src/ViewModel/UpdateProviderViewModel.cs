@@ -1,11 +1,7 @@
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
 using System.Threading.Tasks;
 using EvroRa.Analytics;
 using EvroRa.Common;
 using EvroRa.DTO;
-using EvroRa.Helpers;
 using EvroRa.Resources;
 using EvroRa.Services;
 
@@ -16,73 +12,16 @@ namespace EvroRa.ViewModel
     /// claim, lets the member confirm or correct its mailing address, saves it and goes on to the
     /// pay-claim step.
     /// </summary>
-    public class UpdateProviderViewModel : AppViewModel
+    public class UpdateProviderViewModel : PayeeFormViewModel
     {
         private readonly IClaimService _claimService;
         private readonly IAccountService _accountService;
         private readonly string _providerId;
         private readonly bool _isPaySelf;
-        private readonly List<US_State> _states;
-
-        private string _addPayeeNameLabel;
-        private string _addPayeeAddress1;
-        private string _addPayeeAddress2;
-        private string _addPayeeCity;
-        private ObservableCollection<string> _statesList;
-        private int _selectedState;
-        private string _addPayeeZipCode;
         private bool _payeeNameReadOnly;
         private bool _navNextButtonEnabled;
 
         protected override PageName PageName => PageName.UpdateProvider;
-
-        public string AddPayeeNameLabel
-        {
-            get => _addPayeeNameLabel;
-            set => SetProperty(ref _addPayeeNameLabel, value);
-        }
-
-        public string AddPayeeAddress1
-        {
-            get => _addPayeeAddress1;
-            set => SetProperty(ref _addPayeeAddress1, value);
-        }
-
-        public string AddPayeeAddress2
-        {
-            get => _addPayeeAddress2;
-            set => SetProperty(ref _addPayeeAddress2, value);
-        }
-
-        public string AddPayeeCity
-        {
-            get => _addPayeeCity;
-            set => SetProperty(ref _addPayeeCity, value);
-        }
-
-        /// <summary>
-        /// The state names, after the "State" prompt at index 0.
-        /// </summary>
-        public ObservableCollection<string> StatesList
-        {
-            get => _statesList;
-            set => SetProperty(ref _statesList, value);
-        }
-
-        /// <summary>
-        /// The picker's index in StatesList; 0 is the prompt, so no state is chosen.
-        /// </summary>
-        public int SelectedState
-        {
-            get => _selectedState;
-            set => SetProperty(ref _selectedState, value);
-        }
-
-        public string AddPayeeZipCode
-        {
-            get => _addPayeeZipCode;
-            set => SetProperty(ref _addPayeeZipCode, value);
-        }
 
         /// <summary>
         /// The name of a provider the server knows is kept; only its address can change.
@@ -113,11 +52,6 @@ namespace EvroRa.ViewModel
             _providerId = providerId;
             _isPaySelf = isPaySelf;
 
-            _states = new US_State().states;
-            var statesList = new ObservableCollection<string> { Strings.StateTitleCaps };
-            statesList.AddRange(_states.Select(s => s.ToString()));
-            StatesList = statesList;
-
             SaveCommand = new RelayCommand(async () => await Save());
         }
 
@@ -140,7 +74,7 @@ namespace EvroRa.ViewModel
                 AddPayeeAddress1 = provider.Address1;
                 AddPayeeAddress2 = provider.Address2;
                 AddPayeeCity = provider.City;
-                SelectedState = _states.FindIndex(s => s.Abbreviations == provider.State?.Trim().ToUpperInvariant()) + 1;
+                SelectedState = States.FindIndex(s => s.Abbreviations == provider.State?.Trim().ToUpperInvariant()) + 1;
                 AddPayeeZipCode = provider.Zipcode;
             }
             else
@@ -156,7 +90,7 @@ namespace EvroRa.ViewModel
         {
             SaveCommand.CanRun = false;
 
-            var error = GetModelError();
+            var error = GetModelError(Strings.ProviderRequiredMessage);
             if (error != null)
             {
                 await DisplayAlert(Strings.Error, error, Strings.Ok);
@@ -166,18 +100,7 @@ namespace EvroRa.ViewModel
                 NavNextButtonEnabled = false;
                 ShowMainLoader = true;
 
-                var name = AddPayeeNameLabel.Trim();
-                var providerInfo = new PayeeDTO
-                {
-                    PayeeId = _providerId,
-                    Name = name,
-                    PayeeName = name,
-                    Address1 = AddPayeeAddress1.Trim(),
-                    Address2 = AddPayeeAddress2?.Trim() ?? string.Empty,
-                    City = AddPayeeCity.Trim(),
-                    State = _states[SelectedState - 1].Abbreviations,
-                    Zipcode = ZipCode
-                };
+                var providerInfo = FillPayee(new PayeeDTO { PayeeId = _providerId });
 
                 // The service makes the payee the server answers the claim's provider.
                 var provider = await _claimService.ProviderUpdate(NewCommand(providerInfo));
@@ -202,50 +125,6 @@ namespace EvroRa.ViewModel
                 sessionId = _accountService.CurrentUser.SessionID,
                 providerInfo = providerInfo
             };
-        }
-
-        /// <summary>
-        /// The ZIP code without the dash the mask leaves when only five digits are typed.
-        /// </summary>
-        private string ZipCode => AddPayeeZipCode?.Trim().TrimEnd('-');
-
-        /// <summary>
-        /// The first missing or wrong field's message, in screen order; null when all are right.
-        /// Address line 2 is optional.
-        /// </summary>
-        private string GetModelError()
-        {
-            if (string.IsNullOrWhiteSpace(AddPayeeNameLabel))
-            {
-                return Strings.ProviderRequiredMessage;
-            }
-
-            if (string.IsNullOrWhiteSpace(AddPayeeAddress1))
-            {
-                return Strings.AddressLine1RequiredMessage;
-            }
-
-            if (string.IsNullOrWhiteSpace(AddPayeeCity))
-            {
-                return Strings.CityRequiredMessage;
-            }
-
-            if (SelectedState < 1 || SelectedState > _states.Count)
-            {
-                return Strings.StateRequiredMessage;
-            }
-
-            if (string.IsNullOrWhiteSpace(ZipCode))
-            {
-                return Strings.ZipCodeRequiredMessage;
-            }
-
-            if (!AppHelper.IsZipCodeValid(ZipCode))
-            {
-                return Strings.FillProviderZipCode;
-            }
-
-            return null;
         }
     }
 }
