@@ -183,8 +183,9 @@ namespace EvroRa
             };
 
             // Worked out only once, here in the static constructor. A later SetAppEnvironment call
-            // does not update it.
-            DeleteAcountUrl = deleteAccountLookUp[Environment.ToString()];
+            // does not update it. EVRORA_SERVER_URL, when set, points it at that server as it does Url.
+            var server = System.Environment.GetEnvironmentVariable("EVRORA_SERVER_URL");
+            DeleteAcountUrl = server != null ? server + "/dte/#/DTE_APP_ID?application=" + AppName : deleteAccountLookUp[Environment.ToString()];
         }
 
         #region Methods 

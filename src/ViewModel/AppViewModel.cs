@@ -436,8 +436,7 @@ namespace EvroRa.ViewModel
 
         async Task NavigateToDashboard(PageName previousPage)
         {
-            // Animation is skipped on Android, matching CheckIfTutorialIsFinished.
-            await Navigation.PushAsync<DashboardViewModel>(new EasilyTrackedPageDto<PageName>(PageName), Device.RuntimePlatform != Device.Android);
+            await CheckIfTutorialIsFinished();
             AnalyticsHelper.Track(PageName.Home, previousPage);
         }
 

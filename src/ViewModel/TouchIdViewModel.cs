@@ -12,7 +12,8 @@ using Xamarin.Forms;
 namespace EvroRa.ViewModel
 {
     /// <summary>
-    /// Offers biometric sign-in after login; both choices end on the dashboard.
+    /// Offers biometric sign-in after login; both choices lead on to the dashboard, through the
+    /// tutorial until it is finished.
     /// </summary>
     public class TouchIdViewModel : AppViewModel
     {
@@ -28,7 +29,7 @@ namespace EvroRa.ViewModel
             AppHelper.DisableTouchId();
             await accountService.DeleteTouchIdToken(_touchIdToken);
 
-            await Navigation.PushAsync<DashboardViewModel>(new { previousPage = PageName }, Device.RuntimePlatform != Device.Android);
+            await CheckIfTutorialIsFinished();
             AnalyticsHelper.Track(UserTapped.CancelTouchId, PageName);
             CancelCommand.CanRun = true;
         }
@@ -51,7 +52,7 @@ namespace EvroRa.ViewModel
                 await DisplayAlert(Strings.ServiceError, Strings.BiometricSetupFailed, Strings.Ok, new CancellationTokenSource());
             }
 
-            await Navigation.PushAsync<DashboardViewModel>(new { previousPage = PageName }, Device.RuntimePlatform != Device.Android);
+            await CheckIfTutorialIsFinished();
             AcceptCommand.CanRun = true;
         }
 

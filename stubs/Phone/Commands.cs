@@ -39,7 +39,7 @@ namespace EvroRa.Phone
         long _order;
         int _operationsBefore;
         bool _idleArmed;
-        int _idleGeneration;
+        Func<bool> _idleTimer;
 
         public Phone()
         {
@@ -385,16 +385,18 @@ namespace EvroRa.Phone
 
         void RestartIdle()
         {
-            var generation = ++_idleGeneration;
+            // The idle time so far is dropped with its timer, so no stale timer fires later.
+            Clock.Cancel(_idleTimer);
+            _idleTimer = null;
             var timeout = IdleTimeout;
             if (timeout == null) AppIdleTimeout(ref timeout);
             if (!_idleArmed || timeout == null) return;
-            Device.StartTimer(timeout.Value, () =>
+            _idleTimer = () =>
             {
-                if (generation == _idleGeneration && _idleArmed)
-                    MessagingCenter.Send<object, bool>(Application.Current ?? (object)this, Keys.ActivateIdle, true);
+                if (_idleArmed) MessagingCenter.Send<object, bool>(Application.Current ?? (object)this, Keys.ActivateIdle, true);
                 return false;
-            });
+            };
+            Clock.StartTimer(timeout.Value, _idleTimer);
         }
 
         /// <summary>Lets this much time pass on the phone's clock, firing the timers due, in order.</summary>

@@ -164,6 +164,12 @@ namespace EvroRa.Phone
             lock (_gate) _timers.Add((Now + interval, interval, callback, _order++));
         }
 
+        /// <summary>Takes out the timer with this callback, if it waits.</summary>
+        internal void Cancel(Func<bool> callback)
+        {
+            lock (_gate) _timers.RemoveAll(t => t.Callback == callback);
+        }
+
         /// <summary>Takes out the earliest timer due at or before this time.</summary>
         internal bool TakeDue(TimeSpan until, out (TimeSpan Due, TimeSpan Interval, Func<bool> Callback, long Order) timer)
         {

@@ -43,6 +43,8 @@ public static class WebPages
             "By using this app you agree to use it only for your own benefit accounts.",
             "Claims you submit must be for eligible expenses that you have not been reimbursed for elsewhere.",
             "Keep your user name and password private. Contact customer service if you think someone else has used them.")));
+        app.MapGet("/dte/", () => DeleteForm("", null));
+        app.MapPost("/dte/", (HttpRequest q) => DeleteAccount(q, s));
         app.MapGet("/portal/{**rest}", (HttpContext ctx, string rest) => Locked(() => Encrypted(s, ctx, rest)));
     }
 
@@ -102,6 +104,33 @@ public static class WebPages
         if (session == null) return Page("Session ended", $"<p>Your sign-in has ended.</p><p><a href=\"{Hsid}/restart\">Start over</a></p>", 401);
         var ticket = s.Tickets.FirstOrDefault(t => t.Value.Contains(session.Id)).Key ?? s.NewTicket(new[] { session });
         return Results.Redirect($"{Hsid}/callback?ticket={ticket}");
+    }
+
+    #endregion
+
+    #region Account deletion (stand-in for the outside deletion service at AppConfig.DeleteAcountUrl)
+
+    static IResult DeleteForm(string username, string error) => Page("Delete your account",
+        "<p>Deleting your account removes your sign-in and everything the app keeps for you. It can't be undone.</p>" +
+        (error == null ? "" : $"<p role=\"alert\"><strong>{E(error)}</strong></p>") +
+        "<form method=\"post\" action=\"/dte/\">" +
+        $"<p><label for=\"username\">User name</label> <input id=\"username\" name=\"username\" value=\"{E(username)}\"></p>" +
+        "<p><label for=\"password\">Password</label> <input id=\"password\" name=\"password\" type=\"password\"></p>" +
+        "<p><button type=\"submit\">Delete my account</button></p></form>");
+
+    /// <summary>The right name and password delete the member: its sessions and biometric tokens end with it.</summary>
+    static async Task<IResult> DeleteAccount(HttpRequest q, State s)
+    {
+        var form = await q.ReadFormAsync();
+        lock (s.Gate)
+        {
+            var m = s.MemberByUsername(form["username"]);
+            if (m == null || m.Password != form["password"]) return DeleteForm(form["username"], "The user name or password is not correct. Try again.");
+            s.Data.Members.Remove(m);
+            foreach (var session in s.Sessions.Values.Where(x => x.Member == m)) session.Ended = true;
+            foreach (var token in s.Tokens.Values.Where(t => t.Member == m).ToList()) s.Tokens.Remove(token.Token);
+            return Page("Account deleted", $"<p>The account {E(m.Username)} has been deleted.</p>");
+        }
     }
 
     #endregion

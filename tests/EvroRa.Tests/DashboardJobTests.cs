@@ -19,7 +19,7 @@ namespace EvroRa.Tests
         {
             var phone = TestPhone.Start();
             phone.SignIn("alex.rivera", "Sunrise2024");
-            Assert.Contains("commuter benefits", phone.Run("tap CANCEL"));
+            Assert.Contains("commuter benefits", phone.Do("tap CANCEL", "tap Skip"));
             var home = Dashboard(phone, signedIn: true);
             Assert.Contains("carousel: 1 of 4", home);
 
@@ -190,7 +190,7 @@ namespace EvroRa.Tests
             if (!signedIn)
             {
                 phone.SignIn("alex.rivera", "Sunrise2024");
-                phone.Run("tap CANCEL");
+                phone.Do("tap CANCEL", "tap Skip");
             }
 
             phone.Run("ok");

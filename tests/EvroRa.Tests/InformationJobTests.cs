@@ -21,7 +21,7 @@ namespace EvroRa.Tests
         {
             phone ??= TestPhone.Start();
             phone.SignIn("alex.rivera", "Sunrise2024");
-            phone.Run("tap CANCEL");
+            phone.Do("tap CANCEL", "tap Skip");
             phone.Run("ok");
             phone.Run("tap Close");
             phone.Run("tap MenuButton");
@@ -72,6 +72,24 @@ namespace EvroRa.Tests
 
             Assert.IsType<Pages.Settings.HsidProfilePage>(phone.ShownPages()[^1]);
             Assert.Contains("Name: Alex Rivera", screen);
+        }
+
+        [Fact]
+        public void DeleteAccountRemovesTheMemberAfterTheRightPassword()
+        {
+            var phone = Settings();
+            // AppConfig works this address out once per process, from the first test's server: point it at this one.
+            var url = new Uri(AppConfig.DeleteAcountUrl);
+            typeof(AppConfig).GetProperty(nameof(AppConfig.DeleteAcountUrl)).SetValue(null, TestServer.Url + url.PathAndQuery + url.Fragment);
+            phone.Do("tap Account Recovery", "tap DeleteAccountButton");
+            Assert.IsType<Pages.DeleteAccountPage>(phone.ShownPages()[^1]);
+
+            Assert.Contains("The user name or password is not correct.", phone.Run("form username=alex.rivera password=Sunset2024"));
+            Assert.Contains("has been deleted", phone.Run("form username=alex.rivera password=Sunrise2024"));
+            phone.Do("back", "back", "tap Log Out", "tap Yes");
+
+            Assert.Contains("The user name or password is not correct.", phone.SignIn("alex.rivera", "Sunrise2024"));
+            Assert.Contains("Harbor Lane Schools", TestPhone.Start().SignIn("blair.chen", "Harbor2024"));
         }
 
         [Fact]
@@ -203,7 +221,7 @@ namespace EvroRa.Tests
         {
             var phone = TestPhone.Start();
             phone.SignIn("alex.rivera", "Sunrise2024");
-            phone.Run("tap CANCEL");
+            phone.Do("tap CANCEL", "tap Skip");
             phone.Run("ok");
 
             Assert.Contains("opened in the browser: https://shop.example/hsa-fsa-shop/", phone.Run("tap Shop Now"));

@@ -110,7 +110,7 @@ namespace EvroRa.Tests
             phone.Run("type 7 2233");
             phone.Run("type 8 4821");
             phone.Run("tap Submit");
-            phone.Run("tap CANCEL");
+            phone.Do("tap CANCEL", "tap Skip");
             phone.Run("tap Claim Status");
             phone.Run("tap Ready for Action");
             phone.Run("tap Options");

@@ -26,13 +26,23 @@ namespace EvroRa.Tests
         }
 
         [Fact]
-        public void SignInReachesTheDashboard()
+        public void FirstSignInShowsTheTutorialOnceThenTheDashboard()
         {
             var phone = TestPhone.Start();
+            phone.SignIn("alex.rivera", "Sunrise2024");
 
+            Assert.Contains(Strings.HowToMakePayment, phone.Run("tap CANCEL"));
+            Assert.Contains(Strings.LookAtYourList, phone.Run("tap Next"));
+            Assert.Contains(Strings.HowToMakePayment, phone.Run("tap Previous"));
+            Assert.Contains(Strings.LetsGetStarted, phone.Do("tap Next", "tap Next", "tap Next", "tap Next"));
+            phone.Run("tap " + Strings.LetsGetStarted);
+            phone.Do("ok", "tap Thanks, Got It");
+            Assert.IsType<DashboardPage>(Shown(phone));
+            Assert.DoesNotContain(phone.Invoke(() => phone.ShownPages()[^1].Navigation.NavigationStack.ToList()), p => p is TutorialPage);
+
+            phone.Do("tap MenuButton", "tap Log Out", "tap Yes");
             phone.SignIn("alex.rivera", "Sunrise2024");
             phone.Run("tap CANCEL");
-
             Assert.IsType<DashboardPage>(Shown(phone));
         }
 
@@ -139,7 +149,7 @@ namespace EvroRa.Tests
             phone.SignIn("alex.rivera", "Sunrise2024");
             var token = phone.Invoke(() => Resolver.Get<IAccountService>().CurrentUser.TouchIdToken);
 
-            phone.Run("tap CANCEL");
+            phone.Do("tap CANCEL", "tap Skip");
             Assert.IsType<DashboardPage>(Shown(phone));
 
             var login = phone.Await(() => Resolver.Get<IAccountService>().Login(new LoginCommand { optionalToken = token, device = Keys.PlatformDevice }));

@@ -26,13 +26,13 @@ namespace EvroRa.Tests
 
         /// <summary>
         /// Signs alex.rivera in on a started phone (a new one when none is given), answers the
-        /// biometric offer and closes the first dashboard's alert and marketing popup.
+        /// biometric offer, skips the tutorial and closes the first dashboard's alert and marketing popup.
         /// </summary>
         public static Phone.Phone AlexOnDashboard(Phone.Phone phone = null, string biometrics = "CANCEL")
         {
             phone ??= Start();
             phone.SignIn("alex.rivera", "Sunrise2024");
-            phone.Do("tap " + biometrics, "ok", "tap Thanks, Got It");
+            phone.Do("tap " + biometrics, "tap Skip", "ok", "tap Thanks, Got It");
             return phone;
         }
 

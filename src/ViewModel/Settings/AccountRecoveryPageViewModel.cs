@@ -22,10 +22,13 @@ namespace EvroRa.ViewModel.Settings
             OpenAccountRecoveryCommand.CanRun = true;
         }
 
+        public RelayCommand DeleteAccountCommand { get; private set; }
+
         public AccountRecoveryPageViewModel(IAccountService accountService)
         {
             _accountService = accountService;
             OpenAccountRecoveryCommand = new RelayCommand(async () => await OpenAccountRecovery());
+            DeleteAccountCommand = new RelayCommand(async () => await Navigation.PushAsync<DeleteAccountViewModel>());
         }
     }
 }
