@@ -27,7 +27,7 @@ namespace EvroRa.Enums
         }
 
         public static readonly SortReceiptBy AZ = new SortReceiptBy(1, Strings.AZ);
-        public static readonly SortReceiptBy DateAdded = new SortReceiptBy(2, Strings.CardLost);
+        public static readonly SortReceiptBy DateAdded = new SortReceiptBy(2, Strings.FilterDateAdded);
         public static readonly SortReceiptBy Category = new SortReceiptBy(3, Strings.Category);
         public static readonly SortReceiptBy Claims = new SortReceiptBy(4,Strings.Claims);
 

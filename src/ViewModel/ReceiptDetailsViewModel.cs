@@ -37,6 +37,8 @@ namespace EvroRa.ViewModel
 
         List<ReceiptCategoryDTO> _category;
 
+        ReceiptCategoryDTO _selectedCategory;
+
         protected override PageName PageName => PageName.ReceiptDetails;
 
         public ReceiptDetailsViewModel(IReceiptService receiptService, IFileService fileService, ReceiptDataDto receipt, IAccountService accountService)
@@ -93,6 +95,18 @@ namespace EvroRa.ViewModel
             set => SetProperty(ref _category, value);
         }
 
+        public ReceiptCategoryDTO SelectedCategory
+        {
+            get => _selectedCategory;
+            set => SetProperty(ref _selectedCategory, value);
+        }
+
+        /// <summary>
+        /// The full-size image address, built from the receipt id, the session id and the selected
+        /// employer's employee id; a missing user or employer leaves that query value empty.
+        /// </summary>
+        string ImageUrl => AppConfig.Url + "/portal/secureReceiptImageMobile?id=" + Receipt.Id + "&sessionId=" + _accountService?.CurrentUser?.SessionID + "&jobId=" + _accountService?.CurrentUser?.SelectedEmployer?.EmployeeID + "&thumbnail=false";
+
         async Task NavigateToClaims()
         {
             // CanRun stays false until the push finishes, so repeated taps cannot stack several
@@ -106,6 +120,9 @@ namespace EvroRa.ViewModel
         {
             EditCommand.CanRun = false;
             ShowEdit = !ShowEdit;
+            // The edit view starts from the receipt's own label and category.
+            FileName = Receipt.FileName;
+            SelectedCategory = Category?.Find(c => c.Id == Receipt.Service?.Id.ToString());
             EditCommand.CanRun = true;
         }
 
@@ -120,31 +137,61 @@ namespace EvroRa.ViewModel
         {
             SaveCommand.CanRun = false;
             // The receipt is saved only when the chosen action-sheet entry matches ReimburseMyself
-            // or PayProvider; cancel or any other entry leaves it unsaved.
+            // or PayProvider, and that claim flow then starts; cancel or any other entry leaves it
+            // unsaved.
             var items = AppHelper.GetClaimsActionButtons(_accountService);
             var result = await Page.DisplayActionSheet(Strings.AttachToClaim, Strings.CancelMinus, null, items);
             if (result == Strings.ReimburseMyself)
             {
-                _receiptService.SaveReceipt(_receipt);
-                await Page.DisplayAlert(Strings.Success, Strings.NewReceiptAdded,
-                Strings.AddAnother, Strings.Dismiss);
+                await SaveAndStartClaim(Strings.ReimburseMyselfScreenTitle, false);
             }
             else if (result == Strings.PayProvider)
             {
-                _receiptService.SaveReceipt(_receipt);
-                await Page.DisplayAlert(Strings.Success, Strings.NewReceiptAdded,
-                Strings.AddAnother, Strings.Dismiss);
+                await SaveAndStartClaim(Strings.PayProviderScreenTitle, true);
             }
             SaveCommand.CanRun = true;
+        }
+
+        /// <summary>
+        /// Saves the edited label and category, then starts the claim flow as the dashboard's
+        /// buttons do; step 2 gets the receipt's image through "AttachedReceiptImages" when it
+        /// appears. Coming back to this page drops that hand-off.
+        /// </summary>
+        async Task SaveAndStartClaim(string screenTitle, bool payProvider)
+        {
+            _receipt.FileName = FileName;
+            if (SelectedCategory != null)
+            {
+                _receipt.Service = new ReceiptServiceDto { Id = int.Parse(SelectedCategory.Id), Name = SelectedCategory.Name };
+            }
+
+            await _receiptService.SaveReceipt(_receipt);
+            await Page.DisplayAlert(Strings.Success, Strings.NewReceiptAdded,
+            Strings.AddAnother, Strings.Dismiss);
+
+            var images = new List<string> { ImageUrl };
+            void HandOn(object sender, Page page)
+            {
+                if (page.BindingContext is PaymentProcessStep2ViewModel)
+                {
+                    MessagingCenter.Send<AppViewModel, List<string>>(this, MessageCenter.AttachedReceiptImages, images);
+                }
+
+                if (page.BindingContext is PaymentProcessStep2ViewModel || page.BindingContext == this)
+                {
+                    Application.Current.PageAppearing -= HandOn;
+                }
+            }
+
+            Application.Current.PageAppearing += HandOn;
+            await Navigation.PushAsync<PaymentProcessStep1ViewModel>((screenTitle, new ClaimPreprocessDTO(), payProvider));
         }
 
         void ExecuteView()
         {
             ViewReceiptCommand.CanRun = false;
-            // FileSource is overwritten with a full-size image address built from the receipt id,
-            // the session id and the selected employer's employee id; a missing user or employer
-            // leaves that query value empty.
-            Receipt.FileSource = AppConfig.Url + "/portal/secureReceiptImageMobile?id=" + Receipt.Id + "&sessionId=" + _accountService?.CurrentUser?.SessionID + "&jobId=" + _accountService?.CurrentUser?.SelectedEmployer?.EmployeeID + "&thumbnail=false";
+            // FileSource is overwritten with the full-size image address.
+            Receipt.FileSource = ImageUrl;
             AppHelper.OpenFile(Receipt.FileSource);
             ViewReceiptCommand.CanRun = true;
         }

@@ -217,6 +217,8 @@ namespace EvroRa.ViewModel
                 sessionId = _accountService?.CurrentUser?.SessionID,
                 CurrentPage = _paging,
                 PageSize = PageSize,
+                SearchCriteria = _currentSearchText,
+                SortType = ((SortReceiptBy)filter.DisplayName).Value,
             };
 
             var result = await _receiptService.GetAll(command);
@@ -232,7 +234,7 @@ namespace EvroRa.ViewModel
                 // UI thread; IsRefreshing is cleared before this block runs.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    _allReceiptData = result.Response.Data;
+                    _allReceiptData = _paging == 0 ? result.Response.Data : _allReceiptData.Concat(result.Response.Data).ToList();
                     AddAndGroupedReceiptData(result.Response.Data);
                     // _totalCount counts items across pages; with 45 results and 20 per page it
                     // reaches 20, 40, then 45, and the last value hits the total and stops paging.
@@ -257,9 +259,9 @@ namespace EvroRa.ViewModel
                 return;
             }
 
-            // The list is rebuilt for page 1 or a layout change; otherwise the new items are
-            // merged into the current groups.
-            if (_paging == 1 || fromChangedLayout)
+            // The list is rebuilt for the first page (0) or a layout change; otherwise the new
+            // items are merged into the current groups.
+            if (_paging == 0 || fromChangedLayout)
             {
                 ReceiptList = new ObservableCollection<ReceiptDataDtoGroup>();
             }
@@ -297,7 +299,7 @@ namespace EvroRa.ViewModel
                 }
 
                 //If is not loading more data the list is override for refresh
-                if (_paging > 1)
+                if (_paging > 0)
                 {
                     ReceiptList.AddRange(groupList);
                 }
@@ -311,7 +313,7 @@ namespace EvroRa.ViewModel
                 HasGroup = false;
 
                 //If is not loading more data the list is override for refresh
-                if (_paging > 1)
+                if (_paging > 0)
                 {
                     // In the flat layout all items live in one unnamed group, so later pages are
                     // appended to the first group.

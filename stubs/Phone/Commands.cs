@@ -150,8 +150,8 @@ namespace EvroRa.Phone
 
         /// <summary>
         /// Carries out one command line (tap N|text|AutomationId, type N|AutomationId TEXT,
-        /// pick N ITEM, date N yyyy-MM-dd, back, ok, cancel, choose OPTION, web URL,
-        /// form NAME=VALUE ..., file PATH, scan CODE, touch yes|no, refresh, idle SECONDS, show) and
+        /// search N|AutomationId TEXT, pick N ITEM, date N yyyy-MM-dd, back, ok, cancel, choose OPTION,
+        /// web URL, form NAME=VALUE ..., file PATH, scan CODE, touch yes|no, refresh, end, idle SECONDS, show) and
         /// returns the screen after the app's work has settled; a line starting "! " first says
         /// what went wrong, if something did.
         /// </summary>
@@ -561,6 +561,10 @@ namespace EvroRa.Phone
                     return Blocked(prompt) ?? WithItem(screen, rest, true, Pick);
                 case "refresh":
                     return Blocked(prompt) ?? Pull(screen.Page);
+                case "end":
+                    return Blocked(prompt) ?? End(screen.Page);
+                case "search":
+                    return Blocked(prompt) ?? WithItem(screen, rest, true, Search);
                 case "web":
                     var web = Blocked(prompt) == null ? CurrentWebView(screen) : null;
                     if (web == null) return Blocked(prompt) ?? "no web view is on the screen";
@@ -572,7 +576,7 @@ namespace EvroRa.Phone
                     return Browser.Submit(view, Regex.Matches(rest, @"([^\s=]+)=(""[^""]*""|\S*)").Cast<Match>()
                         .ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value.Trim('"')));
                 default:
-                    return "unknown command: " + verb + " (tap, type, pick, date, back, ok, cancel, choose, web, form, file, scan, touch, refresh, idle, show, quit)";
+                    return "unknown command: " + verb + " (tap, type, search, pick, date, back, ok, cancel, choose, web, form, file, scan, touch, refresh, end, idle, show, quit)";
             }
         }
 
@@ -738,6 +742,30 @@ namespace EvroRa.Phone
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 if (Pull(child) == null) return null;
             return "nothing on the screen refreshes";
+        }
+
+        /// <summary>Scrolls the first list that loads more to its end: it raises what a real list raises there.</summary>
+        static string End(Element element)
+        {
+            if (element == null || element is VisualElement visual && !visual.IsVisible) return "no list on the screen loads more";
+            if (element is ItemsView items && items.RemainingItemsThreshold >= 0)
+            {
+                items.SendRemainingItemsThresholdReached();
+                return null;
+            }
+
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                if (End(child) == null) return null;
+            return "no list on the screen loads more";
+        }
+
+        /// <summary>Types into a search bar, then presses the keyboard's search key.</summary>
+        static string Search(ScreenItem item, string text)
+        {
+            if (!(item.Element is SearchBar search)) return "it is not a search bar";
+            search.Text = text;
+            ((ISearchBarController)search).OnSearchButtonPressed();
+            return null;
         }
 
         /// <summary>Types into an entry or editor as a keyboard does: focus, the text, then focus leaves.</summary>

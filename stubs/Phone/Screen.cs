@@ -356,7 +356,11 @@ namespace EvroRa.Phone
                 if (only >= 0 && i != only) continue;
                 if (grouped && all[i] is IEnumerable group)
                 {
-                    Line("     group: " + all[i]);
+                    // The group's header, rendered from its template as the list shows it.
+                    var header = ((GroupableItemsView)items).GroupHeaderTemplate?.CreateContent() as View;
+                    if (header != null) header.BindingContext = group;
+                    var title = header == null ? group.ToString() : string.Join(" | ", Texts(header));
+                    if (title.Length > 0) Line("     group: " + title);
                     var j = 0;
                     foreach (var item in group) DrawItem(items, item, i, j++);
                 }

@@ -41,12 +41,23 @@ public static class Receipts
         };
     }
 
-    /// <summary>{CurrentPage (0-based), PageSize} ⇒ {TotalResults, HaveMore, Data}, newest first.</summary>
+    /// <summary>
+    /// {CurrentPage (0-based), PageSize, SearchCriteria, SortType} ⇒ {TotalResults, HaveMore, Data}: the receipts
+    /// whose label holds the text, by SortType (1 A-Z, 3 category, 4 attached to a claim first; else newest first).
+    /// </summary>
     static object List(Call c)
     {
         var size = c.Int("PageSize", 20) is > 0 and var s ? s : 20;
         var page = Math.Max(0, c.Int("CurrentPage"));
-        var all = c.Member.Receipts.OrderByDescending(r => r.Uploaded).ToList();
+        var text = c.Str("SearchCriteria")?.Trim() ?? "";
+        var found = c.Member.Receipts.Where(r => r.FileName?.Contains(text, StringComparison.OrdinalIgnoreCase) == true).OrderByDescending(r => r.Uploaded);
+        var all = (c.Int("SortType") switch
+        {
+            1 => found.OrderBy(r => r.FileName, StringComparer.OrdinalIgnoreCase),
+            3 => found.OrderBy(r => c.S.Data.ReceiptCategories.FirstOrDefault(x => x.Id == r.ServiceId)?.Name ?? ""),
+            4 => found.OrderBy(r => r.Claims == null),
+            _ => found,
+        }).ToList();
         return Ok(new { payload = new
         {
             TotalResults = all.Count,

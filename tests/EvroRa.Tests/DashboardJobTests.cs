@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using EvroRa.Server;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -38,7 +36,7 @@ namespace EvroRa.Tests
         [Fact]
         public void NoAccountsShowTheEmptyAccountView()
         {
-            var phone = TestPhone.Start(Seed(s => s["members"][0]["jobs"][0]["accounts"] = new JArray()));
+            var phone = TestPhone.Start(TestServer.Seed(s => s["members"][0]["jobs"][0]["accounts"] = new JArray()));
 
             Assert.Contains("You don't have any current accounts available.", Dashboard(phone));
         }
@@ -201,20 +199,11 @@ namespace EvroRa.Tests
             screen.Split('\n').Select(l => l.Trim()).Last(l => l.Length > 0 && char.IsDigit(l[0])).Split('.')[0];
 
         /// <summary>The seed with 60 older HSA transactions: 73 for alex.rivera in all.</summary>
-        static string ManyTransactions() => Seed(s =>
+        static string ManyTransactions() => TestServer.Seed(s =>
         {
             var hsa = (JArray)s["members"][0]["jobs"][0]["accounts"][0]["transactions"];
             for (var i = 0; i < 60; i++)
                 hsa.Add(JObject.FromObject(new { date = "today-" + (130 + i), description = "Older payment " + i, amount = -1 - i, type = "Claims/Withdrawal" }));
         });
-
-        static string Seed(Action<JObject> change)
-        {
-            var seed = JObject.Parse(File.ReadAllText(ServerHost.DefaultDataFile()));
-            change(seed);
-            var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "seed.json");
-            File.WriteAllText(file, seed.ToString());
-            return file;
-        }
     }
 }

@@ -1,5 +1,7 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using EvroRa.Resources;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace EvroRa.Tests
@@ -66,6 +68,50 @@ namespace EvroRa.Tests
             var list = phone.Run("ok");
             Assert.Contains("Pharmacy copay", list);
             Assert.Contains(Strings.UploadedReceipts + " (4)", list);
+        }
+
+        [Fact]
+        public void ReceiptFolderLoadsMoreAtItsEndAndKeepsEveryPageOnALayoutChange()
+        {
+            var phone = TestPhone.AlexOnDashboard(TestPhone.Start(TestServer.Seed(s =>
+            {
+                for (var i = 0; i < 22; i++)
+                    ((JArray)s["members"][0]["receipts"]).Add(JObject.FromObject(new { id = "R-9" + i, fileName = "Store receipt " + i, uploaded = "today-" + (40 + i), serviceId = 2 }));
+            })));
+
+            Assert.Contains(Strings.UploadedReceipts + " (20)", phone.Do("tap MenuButton", "tap My Receipt Folder"));
+            var all = phone.Run("end");
+            Assert.Contains(Strings.UploadedReceipts + " (25)", all);
+            Assert.Contains("Pharmacy receipt", all);
+            Assert.Equal(25, Regex.Matches(phone.Run("tap ReceiptListViewButton"), "row: ").Count);
+        }
+
+        [Fact]
+        public void ReceiptFolderSearchesByLabelAndSortsAsChosen()
+        {
+            var phone = TestPhone.AlexOnDashboard();
+            phone.Do("tap MenuButton", "tap My Receipt Folder");
+
+            var found = phone.Run("search SearchTextBox invoice");
+            Assert.Contains(Strings.Results + " (2)", found);
+            Assert.DoesNotContain("Pharmacy receipt", found);
+            Assert.Matches("Pharmacy receipt[^$]*Day care invoice", phone.Do("search SearchTextBox", "tap Date Added"));
+            Assert.Matches("group: Dependent care[^$]*Day care[^$]*group: Pharmacy", phone.Do("tap ReceiptListViewButton", "tap Category"));
+        }
+
+        [Fact]
+        public void RelabelledReceiptStartsAClaimThatCarriesItsImage()
+        {
+            var phone = TestPhone.AlexOnDashboard();
+            phone.Do("tap MenuButton", "tap My Receipt Folder", "tap Pharmacy receipt", "tap Edit", "type ReceiptFileText Pharmacy copay March", "tap Save", "choose Reimburse Myself", "tap Dismiss",
+                "date 4 " + System.DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), "type 6 CVS Pharmacy", "type 8 1234", "tap Next",
+                "tap 3", "tap Alex Rivera", "tap 5", "tap Medical", "tap 7", "tap Office visit");
+
+            Assert.Contains(string.Format(Strings.DocumentsCounter, 1), phone.Run("tap Next"));
+            var claim = Regex.Match(phone.Do("tap Confirm", "ok"), @"#(\d+)").Groups[1].Value;
+            var claims = phone.Do("tap Home", "tap closecross", "tap Claim Status");
+            Assert.Contains(string.Format(Strings.DocumentsCounter, 1), phone.Run("tap " + Regex.Match(claims, @"(\d+)\. row: [^\n]*Claim #" + claim).Groups[1].Value));
+            Assert.Contains("Pharmacy copay March", phone.Do("back", "tap MenuButton", "tap My Receipt Folder"));
         }
 
         [Fact]

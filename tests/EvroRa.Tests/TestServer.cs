@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using EvroRa.DTO;
 using EvroRa.Server;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace EvroRa.Tests
 {
@@ -29,6 +31,16 @@ namespace EvroRa.Tests
         }
 
         public static string Url { get; private set; }
+
+        /// <summary>A copy of the seed, changed, for <see cref="Start"/>.</summary>
+        public static string Seed(Action<JObject> change)
+        {
+            var seed = JObject.Parse(File.ReadAllText(ServerHost.DefaultDataFile()));
+            change(seed);
+            var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "seed.json");
+            File.WriteAllText(file, seed.ToString());
+            return file;
+        }
 
         /// <summary>
         /// Signs in on the server's sign-in page as the web view would, and reads the callback
