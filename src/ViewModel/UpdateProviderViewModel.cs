@@ -108,6 +108,9 @@ namespace EvroRa.ViewModel
                 {
                     ShowMainLoader = false;
                     await GoToPayClaim(_isPaySelf, PageName);
+                    // The pay step drops the page below it when it is done; that has to be the
+                    // claim's details, as on the Reimburse Myself path.
+                    Navigation.Remove(this);
                 }
 
                 ShowMainLoader = false;
