@@ -306,7 +306,8 @@ public static class Claims
         a.Transactions.Add(new Txn { Date = DateTime.Today, Description = what, Amount = -amount, Type = "Claims/Withdrawal", Status = "Pending", Claim = r.Number });
     }
 
-    /// <summary>claimInformation.EligibleAccounts[{SavingsAccountId, PaidAmount}]: debits each account, then updates the claim.</summary>
+    /// <summary>claimInformation.EligibleAccounts[{SavingsAccountId, PaidAmount}]: debits each account, then updates the claim
+    /// with claimInformation.PaidAmount, which also holds the PBA rows a reimbursement leaves out of the list (no account is debited for them).</summary>
     static object Multipay(Call c)
     {
         var info = c.Obj("claimInformation") ?? throw Error("R002", "Claim information is required.");
@@ -314,7 +315,7 @@ public static class Claims
         var lines = (Get(info, "EligibleAccounts") as JArray ?? new JArray()).OfType<JObject>()
             .Select(l => (id: Str(l, "SavingsAccountId"), name: Str(l, "SavingsAccountName"), amount: Fmt.ParseMoney(Str(l, "PaidAmount")) ?? 0))
             .Where(l => l.amount > 0).ToList();
-        var total = lines.Sum(l => l.amount);
+        var total = Math.Max(lines.Sum(l => l.amount), Fmt.ParseMoney(Str(info, "PaidAmount")) ?? 0);
         if (total <= 0) throw Error("R002", "Enter an amount to pay.");
         if (total > r.Amount - r.Paid) throw Error("R002", $"The amount paid cannot be more than {Fmt.Money(r.Amount - r.Paid)}.");
         var debits = lines.Where(l => l.id != "PBA" && l.name != "PBA").Select(l =>

@@ -99,22 +99,21 @@ namespace EvroRa.Tests
             Assert.Contains("For: Alex Rivera", screen);
         }
 
-        [Fact]
-        public void PbaIsDeactivatedFromThePayClaimPage()
+        /// <summary>Blair on Cedar Ridge Clinics (its card validated), reimbursing the claim Ready for Action.</summary>
+        static Phone.Phone BlairPayingTheReadyClaim()
         {
             var phone = TestPhone.Start();
             phone.SignIn("blair.chen", "Harbor2024");
-            phone.Run("tap Cedar Ridge Clinics");
-            phone.Run("type 5 6035");
-            phone.Run("type 6 1100");
-            phone.Run("type 7 2233");
-            phone.Run("type 8 4821");
-            phone.Run("tap Submit");
-            phone.Do("tap CANCEL", "tap Skip");
-            phone.Run("tap Claim Status");
-            phone.Run("tap Ready for Action");
-            phone.Run("tap Options");
+            phone.Do("tap Cedar Ridge Clinics", "type 5 6035", "type 6 1100", "type 7 2233", "type 8 4821", "tap Submit", "tap CANCEL", "tap Skip");
+            phone.Do("tap Claim Status", "tap Ready for Action", "tap Options");
             Assert.Contains("Personal Bank Account (PBA)", phone.Run("choose Reimburse Myself"));
+            return phone;
+        }
+
+        [Fact]
+        public void PbaIsDeactivatedFromThePayClaimPage()
+        {
+            var phone = BlairPayingTheReadyClaim();
 
             Assert.Contains("deactivate your personal bank account", phone.Run("tap Deactivate Bank Account"));
             Assert.Contains("has been deactivated", phone.Run("ok"));
@@ -122,6 +121,16 @@ namespace EvroRa.Tests
 
             Assert.Contains("PayAccountsClaimPage", screen);
             Assert.DoesNotContain("Personal Bank Account (PBA)", screen);
+        }
+
+        [Fact]
+        public void ClaimIsPaidOutThroughThePba()
+        {
+            var phone = BlairPayingTheReadyClaim();
+
+            Assert.Contains("Your payment has been submitted.", phone.Do("type 12 4000", "type 8 0", "tap SUBMIT", "ok"));
+            Assert.Matches(@"Claim #500023 \|[^\n]*\| Paid", phone.Run("ok"));
+            Assert.Contains("link: $640.00", phone.Run("tap Home"));
         }
 
         [Fact]
