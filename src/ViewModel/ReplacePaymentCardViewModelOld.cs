@@ -98,11 +98,23 @@ namespace EvroRa.ViewModel
 
             PaymentcardActionDTO result = null;
 
-            var request = new BaseCommand()
+            var request = new PaymentCardCommand()
             {
                 employeeId = this._accountService.CurrentUser.SelectedEmployer.EmployeeID,
                 sessionId = this._accountService.CurrentUser.SessionID,
+                CardHolderId = selectedCardHolder.Id
             };
+
+            var response = await this._paymentcardService.ReplacePaymentcard(request, recache);
+            if (response != null && response.Status.Contains("A000"))
+            {
+                result = response.Response;
+                await DisplayAlert(Strings.Information, result.ActionMessage, Strings.Ok);
+            }
+            else
+            {
+                await DisplayAlert(Strings.Error, Strings.ServiceError + " " + response?.Status, Strings.Ok);
+            }
 
             this.ShowMainLoader = false;
 
@@ -120,9 +132,11 @@ namespace EvroRa.ViewModel
             }
             else
             {
-                // The page is popped right after the call and its returned result is not checked.
-                await ReplacePaymentCard(selectedCardHolder);
-                await this.Navigation.PopAsync();
+                // The page closes once the server has ordered the replacement.
+                if (await ReplacePaymentCard(selectedCardHolder) != null)
+                {
+                    await this.Navigation.PopAsync();
+                }
             }           
         }
     }

@@ -134,7 +134,7 @@ namespace EvroRa.Tests
         }
 
         [Fact]
-        public void OldPaymentCardPageShowsTheCardAndReportsItMissing()
+        public void OldPaymentCardPageShowsTheCardReportsItMissingAndReplacesIt()
         {
             var phone = AlexOnSettings();
             var card = phone.Run("tap Payment Card");
@@ -148,6 +148,9 @@ namespace EvroRa.Tests
             Assert.Contains("LostPaymentCardAddressConfirmationPage", phone.Run("tap Continue"));
             Assert.Contains("reported lost or stolen", phone.Run("tap Submit"));
             Assert.Contains("Lost or stolen", phone.Run("ok"));
+
+            Assert.Contains("replacement card ending in", phone.Do("tap Replace Card", "tap Alex Rivera", "tap Submit"));
+            Assert.Contains("label: Not activated", phone.Run("ok"));
         }
 
         [Fact]
