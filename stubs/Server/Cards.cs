@@ -147,7 +147,8 @@ public static class Cards
     static object Report(Call c)
     {
         var card = Find(c, selfIfMissing: true);
-        card.Status = LostOrStolen;
+        // With no holder id (the old card page, whose holders' cards share one number), every card of the account is reported.
+        foreach (var x in string.IsNullOrEmpty(c.Str("cardholderId")) ? c.Job.Cards : new List<Card> { card }) x.Status = LostOrStolen;
         return Action(true, $"The card ending in {card.LastFour} was reported lost or stolen and can no longer be used. Order a replacement from the card page.");
     }
 }

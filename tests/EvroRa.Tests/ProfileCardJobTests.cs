@@ -14,17 +14,19 @@ namespace EvroRa.Tests
         static Phone.Phone AlexOnSettings(bool separateEntity = false)
         {
             var phone = TestPhone.Start();
-            if (separateEntity)
-            {
-                // The developer page: seven taps on the version, then the SeparateEntity switch.
-                for (var i = 0; i < 7; i++) phone.Run("tap Version 1.0.0.0");
-                Assert.Contains("SeparateEntity", phone.Run("tap 17"));
-                phone.Run("tap Save");
-            }
+            if (separateEntity) TurnOnSeparateEntity(phone);
 
             TestPhone.AlexOnDashboard(phone);
             Assert.Contains("SettingsPage", phone.Run("tap MenuButton"));
             return phone;
+        }
+
+        /// <summary>The developer page: seven taps on the version, then the SeparateEntity switch.</summary>
+        static void TurnOnSeparateEntity(Phone.Phone phone)
+        {
+            for (var i = 0; i < 7; i++) phone.Run("tap Version 1.0.0.0");
+            Assert.Contains("SeparateEntity", phone.Run("tap 17"));
+            phone.Run("tap Save");
         }
 
         [Fact]
@@ -151,6 +153,12 @@ namespace EvroRa.Tests
 
             Assert.Contains("replacement card ending in", phone.Do("tap Replace Card", "tap Alex Rivera", "tap Submit"));
             Assert.Contains("label: Not activated", phone.Run("ok"));
+
+            // The report covered every holder's card, as the old page says; the new page shows it.
+            phone.Do("back", "tap Log Out", "tap Yes");
+            TurnOnSeparateEntity(phone);
+            phone.SignIn("alex.rivera", "Sunrise2024");
+            Assert.Contains("Jordan Rivera (Lost or stolen)", phone.Do("tap CANCEL", "tap MenuButton", "tap Payment Card"));
         }
 
         [Fact]
