@@ -1494,9 +1494,6 @@ namespace EvroRa.ViewModel
             HandleAccountAlert();
 
             tempList = new ObservableCollection<Carousel>();
-            // Reset before the loop, because GenerateCarouselEntryWithAccountInformation sets it
-            // again per account. The value left behind is the last account's.
-            HasInvestmentBalance = false;
             if (_accounts != null && _accounts.Any())
             {
                 IsTransactionListEnabled = true;
@@ -1597,6 +1594,10 @@ namespace EvroRa.ViewModel
                 // HomeList keep working.
                 HomeList.Clear();
                 HomeList.AddRange(tempList);
+
+                // GenerateCarouselEntryWithAccountInformation sets it per account; the
+                // Transactions tab shows the picked account's, as its setter does.
+                HasInvestmentBalance = SelectedTransactionFilterTab.HasInvestmentBalance;
             }
             else // Dashboard with no accounts
             {

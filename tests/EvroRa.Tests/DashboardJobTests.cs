@@ -90,9 +90,7 @@ namespace EvroRa.Tests
         {
             var phone = TestPhone.Start();
             Dashboard(phone);
-            phone.Run("tap Transactions");
-            phone.Run("pick 3 Health Care FSA");
-            phone.Run("pick 3 Health Savings");
+            Assert.Contains("button: [View HSA On Demand]", phone.Run("tap Transactions"));
 
             var hsaod = phone.Run("tap View HSA On Demand");
             Assert.Contains("HsaOnDemandPage \"HSA On-Demand\"", hsaod);
