@@ -744,6 +744,7 @@ namespace EvroRa.Phone
         static string Type(ScreenItem item, string text)
         {
             if (item.Element is VisualElement visual && !visual.IsEnabled) return "it is disabled";
+            if (item.Element is InputView { IsReadOnly: true } || item.Element is VisualElement { InputTransparent: true }) return "it takes no typing";
             switch (item.Element)
             {
                 case InputView input:

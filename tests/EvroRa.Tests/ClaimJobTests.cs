@@ -163,6 +163,7 @@ namespace EvroRa.Tests
             TapRow(phone, "Claim #500007");
 
             Assert.Contains("\"Address line 1\": 400 Lake Road", phone.Do("tap Options", "choose Pay Provider"));
+            Assert.Contains("! it takes no typing", phone.Run("type 3 Other Clinic"));
             Assert.Contains("PayAccountsClaimPage", phone.Do("type 5 410 Lake Road", "tap Next"));
             Assert.Contains("\"Address line 1\": 410 Lake Road", phone.Do("back", "tap Options", "choose Pay Provider"));
             Assert.Matches(@"Claim #500007 \|[^\n]*\| Paid", phone.Do("tap Next", "type 8 15000", "tap SUBMIT", "ok"));
