@@ -14,17 +14,19 @@ namespace EvroRa.Tests
         static Phone.Phone AlexOnSettings(bool separateEntity = false)
         {
             var phone = TestPhone.Start();
-            if (separateEntity)
-            {
-                // The developer page: seven taps on the version, then the SeparateEntity switch.
-                for (var i = 0; i < 7; i++) phone.Run("tap Version 1.0.0.0");
-                Assert.Contains("SeparateEntity", phone.Run("tap 17"));
-                phone.Run("tap Save");
-            }
+            if (separateEntity) TurnOnSeparateEntity(phone);
 
             TestPhone.AlexOnDashboard(phone);
             Assert.Contains("SettingsPage", phone.Run("tap MenuButton"));
             return phone;
+        }
+
+        /// <summary>The developer page: seven taps on the version, then the SeparateEntity switch.</summary>
+        static void TurnOnSeparateEntity(Phone.Phone phone)
+        {
+            for (var i = 0; i < 7; i++) phone.Run("tap Version 1.0.0.0");
+            Assert.Contains("SeparateEntity", phone.Run("tap 17"));
+            phone.Run("tap Save");
         }
 
         [Fact]
@@ -99,22 +101,21 @@ namespace EvroRa.Tests
             Assert.Contains("For: Alex Rivera", screen);
         }
 
-        [Fact]
-        public void PbaIsDeactivatedFromThePayClaimPage()
+        /// <summary>Blair on Cedar Ridge Clinics (its card validated), reimbursing the claim Ready for Action.</summary>
+        static Phone.Phone BlairPayingTheReadyClaim()
         {
             var phone = TestPhone.Start();
             phone.SignIn("blair.chen", "Harbor2024");
-            phone.Run("tap Cedar Ridge Clinics");
-            phone.Run("type 5 6035");
-            phone.Run("type 6 1100");
-            phone.Run("type 7 2233");
-            phone.Run("type 8 4821");
-            phone.Run("tap Submit");
-            phone.Do("tap CANCEL", "tap Skip");
-            phone.Run("tap Claim Status");
-            phone.Run("tap Ready for Action");
-            phone.Run("tap Options");
+            phone.Do("tap Cedar Ridge Clinics", "type 5 6035", "type 6 1100", "type 7 2233", "type 8 4821", "tap Submit", "tap CANCEL", "tap Skip");
+            phone.Do("tap Claim Status", "tap Ready for Action", "tap Options");
             Assert.Contains("Personal Bank Account (PBA)", phone.Run("choose Reimburse Myself"));
+            return phone;
+        }
+
+        [Fact]
+        public void PbaIsDeactivatedFromThePayClaimPage()
+        {
+            var phone = BlairPayingTheReadyClaim();
 
             Assert.Contains("deactivate your personal bank account", phone.Run("tap Deactivate Bank Account"));
             Assert.Contains("has been deactivated", phone.Run("ok"));
@@ -125,7 +126,17 @@ namespace EvroRa.Tests
         }
 
         [Fact]
-        public void OldPaymentCardPageShowsTheCardAndReportsItMissing()
+        public void ClaimIsPaidOutThroughThePba()
+        {
+            var phone = BlairPayingTheReadyClaim();
+
+            Assert.Contains("Your payment has been submitted.", phone.Do("type 12 4000", "type 8 0", "tap SUBMIT", "ok"));
+            Assert.Matches(@"Claim #500023 \|[^\n]*\| Paid", phone.Run("ok"));
+            Assert.Contains("link: $640.00", phone.Run("tap Home"));
+        }
+
+        [Fact]
+        public void OldPaymentCardPageShowsTheCardReportsItMissingAndReplacesIt()
         {
             var phone = AlexOnSettings();
             var card = phone.Run("tap Payment Card");
@@ -139,6 +150,15 @@ namespace EvroRa.Tests
             Assert.Contains("LostPaymentCardAddressConfirmationPage", phone.Run("tap Continue"));
             Assert.Contains("reported lost or stolen", phone.Run("tap Submit"));
             Assert.Contains("Lost or stolen", phone.Run("ok"));
+
+            Assert.Contains("replacement card ending in", phone.Do("tap Replace Card", "tap Alex Rivera", "tap Submit"));
+            Assert.Contains("label: Not activated", phone.Run("ok"));
+
+            // The report covered every holder's card, as the old page says; the new page shows it.
+            phone.Do("back", "tap Log Out", "tap Yes");
+            TurnOnSeparateEntity(phone);
+            phone.SignIn("alex.rivera", "Sunrise2024");
+            Assert.Contains("Jordan Rivera (Lost or stolen)", phone.Do("tap CANCEL", "tap MenuButton", "tap Payment Card"));
         }
 
         [Fact]
