@@ -48,6 +48,7 @@ namespace EvroRa
                     { "qa", "APP_CENTER_ANDROID_QA_SECRET" },
                     { "qin", "APP_CENTER_ANDROID_QIN_SECRET" },
                     { "mo", "APP_CENTER_ANDROID_MO_SECRET" },
+                    { "newmo", "APP_CENTER_ANDROID_MO_SECRET" },
                     { "staging", "APP_CENTER_ANDROID_STAGING_SECRET" },
                     { "production", "APP_CENTER_ANDROID_PRODUCTION_SECRET" }
                 }
