@@ -535,10 +535,6 @@ Xamarin.Forms.BindingMode.OneWay);
             stackLayout3.Children.Add(grid9);
             stackLayout4.Children.Add(grid10);
             stackLayout4.Children.Add(grid11);
-            private_layout.Children.Add(stackLayout1);
-            private_layout.Children.Add(stackLayout2);
-            private_layout.Children.Add(stackLayout3);
-            private_layout.Children.Add(stackLayout4);
 
             // The four rows are added to this Grid with no row or column set, so they share one
             // cell. Only their top margins keep them from drawing on top of each other.
@@ -858,14 +854,14 @@ Xamarin.Forms.BindingMode.OneWay);
                 button6.Text = SixIndexName;
                 // The spoken name differs from the label: any "..." is replaced with " Date", so a
                 // label "From..." is announced as "From Date". The visible text keeps the dots.
-                AutomationProperties.SetName(button6, SixIndexName.Replace("...", " Date"));
+                AutomationProperties.SetName(button6, SixIndexName?.Replace("...", " Date"));
             }
 
             if (propertyName == nameof(SevenIndexName))
             {
                 button7.Text = SevenIndexName;
                 // Same replacement as for the sixth button: "To..." is announced as "To Date".
-                AutomationProperties.SetName(button7, SevenIndexName.Replace("...", " Date"));
+                AutomationProperties.SetName(button7, SevenIndexName?.Replace("...", " Date"));
             }
 
             if (propertyName == nameof(EightIndexName))
