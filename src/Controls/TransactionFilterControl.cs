@@ -88,7 +88,6 @@ namespace EvroRa.Controls
 
                     var line = index == 0 ? SelectedLine(color: Color.Black) : SelectedLine(color: Color.Transparent);
                     var stack = TabView(label, line);
-                    Children.Add(stack, 0, 0);
                     ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                     Children.Add(stack, index, 0);
                     index++;
@@ -216,8 +215,10 @@ namespace EvroRa.Controls
             base.OnPropertyChanged(propertyName);
             if (propertyName == nameof(AccountNamesList))
             {
+                Children.Clear();
+                ColumnDefinitions.Clear();
                 // Tabs are generated only when the newly assigned list has at least one account.
-                if (AccountNamesList.Count > 0)
+                if (AccountNamesList?.Count > 0)
                 {
                     GenerateTabbar();
                 }
