@@ -53,6 +53,7 @@ namespace EvroRa.Pages
                 var uri = new System.Uri(e.Url);
                 Device.OpenUri(uri);
                 e.Cancel = true;
+                activityIndicator.IsRunning = false;
             }
         }
     }
