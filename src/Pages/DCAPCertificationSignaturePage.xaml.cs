@@ -52,14 +52,14 @@ namespace EvroRa.Pages
             
             string header = "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 " + width + " " + height + "\" type=\"image/svg+xml\">";
             
-            string opentags = "<polygon points=\"";
+            string opentags = "<polyline points=\"";
             string closetags = "\" fill=\"none\" stroke=\"black\" stroke-width=\"3\" />";
 
             string trailer = "</svg>";
 
             var svg = header;
 
-            // Each stroke becomes one polygon, with its points as "x,y " pairs in drawing order.
+            // Each stroke becomes one polyline, with its points as "x,y " pairs in drawing order.
             foreach(var stroke in strokes)
             {
                 var e = stroke.GetEnumerator();
