@@ -121,7 +121,7 @@ namespace EvroRa.Pages
             {
                 AppHelper.DisableTouchId();
                 await DisplayAlert("Security Error", "This device has been detected as jailbroken/rooted, prohibiting use of this application.", "Ok");
-                Process.GetCurrentProcess().CloseMainWindow();
+                Process.GetCurrentProcess().Kill();
             }
 
             if (App.UnsupportedAndroidVersion)
