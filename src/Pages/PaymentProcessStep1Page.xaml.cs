@@ -90,7 +90,7 @@ namespace EvroRa.Pages
                 {
                     var text = viewModel.PaymentAmmount;
                     if (text.Contains("$"))
-                        text = text.Replace("$", "").Replace(".", "");
+                        text = text.Replace("$", "").Replace(".", "").Replace(",", "");
 
                     // Stripping the "$", the point and leading zeros leaves only cents digits, so
                     // "$0.05" becomes "5" and each keystroke shifts digits in from the right.
