@@ -29,10 +29,14 @@ namespace EvroRa.Pages
         {
             titleLabel.Text = _title;
             messageLabel.Text = _message;
+            _timer?.Dispose();
             _timer = new System.Timers.Timer { Interval = 1000 };
             _timer.Elapsed += OnTimedEvent;
-            _timer.Enabled = true;
-            _timer.Start();
+            if (Parent != null)
+            {
+                _timer.Enabled = true;
+                _timer.Start();
+            }
             // Shows the starting value before the first tick. The mm:ss format drops hours, so
             // 1h05m shows as 05:00.
             timerLabel.Text = _countDownTime.ToString(@"mm\:ss");
@@ -50,7 +54,8 @@ namespace EvroRa.Pages
             // to the label.
             if(_countDownTime.TotalSeconds <= 0)
             {
-                LogoutButton_Clicked(this, null);
+                ((Timer)sender).Stop();
+                Device.BeginInvokeOnMainThread(() => LogoutButton_Clicked(this, null));
                 return;
             }
             
