@@ -62,7 +62,7 @@ namespace EvroRa.Resources
 		#endregion
 		#region Login
 		public static readonly string UserNameTextBox = "UserNameTextBox";
-		public static readonly string PasswordTextBox = "UserNameTextBox";
+		public static readonly string PasswordTextBox = "PasswordTextBox";
 		public static readonly string SignInButton = "SignInButton";
 		public static readonly string RegisterButton = "RegisterButton";
 		public static readonly string ForgotUserNameLink = "ForgotUserNameLink";
@@ -219,7 +219,7 @@ namespace EvroRa.Resources
         public static readonly string ReceiptNameText = "ReceiptNameText";
         public static readonly string ReceiptDateTimeText = "ReceiptDateTimeText";
         public static readonly string ReceiptDetailsText = "ReceiptDetailsText";
-        public static readonly string ReceiptFileTypeText = "ReceiptDateTimeText";
+        public static readonly string ReceiptFileTypeText = "ReceiptFileTypeText";
         public static readonly string ReceiptFileText = "ReceiptFileText";
         public static readonly string ReceiptCategoryText = "ReceiptCategoryText";
 
