@@ -593,7 +593,7 @@ namespace EvroRa.Services
                 
                 // "Defaulted to Check" is displayed as "Check" on the UI
                 if (directDepositInformation != null &&
-                    directDepositInformation.ReimbursementMethod.ToLower().Equals("defaulted to check"))
+                    directDepositInformation.ReimbursementMethod?.ToLower() == "defaulted to check")
                 {
                     directDepositInformation.ReimbursementMethod = "Check";
                 }
@@ -655,19 +655,19 @@ namespace EvroRa.Services
                 // encoded and then Base64-encoded before sending. For example, "Checking" is sent
                 // as "Q2hlY2tpbmc=". If the encoding on either side changes, the other side must
                 // change with it.
-                bankName = Convert.ToBase64String(Encoding.UTF8.GetBytes(bankName));
+                bankName = bankName == null ? null : Convert.ToBase64String(Encoding.UTF8.GetBytes(bankName));
                 
                 var accountType = directDepositInformation.BankAccountInformation.AccountType;
-                accountType = Convert.ToBase64String(Encoding.UTF8.GetBytes(accountType));
+                accountType = accountType == null ? null : Convert.ToBase64String(Encoding.UTF8.GetBytes(accountType));
                 
                 var accountNumber = directDepositInformation.BankAccountInformation.AccountNumber;
-                accountNumber = Convert.ToBase64String(Encoding.UTF8.GetBytes(accountNumber));
+                accountNumber = accountNumber == null ? null : Convert.ToBase64String(Encoding.UTF8.GetBytes(accountNumber));
                 
                 var routingNumber = directDepositInformation.BankAccountInformation.RoutingNumber;
-                routingNumber = Convert.ToBase64String(Encoding.UTF8.GetBytes(routingNumber));
+                routingNumber = routingNumber == null ? null : Convert.ToBase64String(Encoding.UTF8.GetBytes(routingNumber));
                 
                 var bankAccountInformationStatus = directDepositInformation.BankAccountInformation.BankAccountInformationStatus;
-                bankAccountInformationStatus = Convert.ToBase64String(Encoding.UTF8.GetBytes(bankAccountInformationStatus));
+                bankAccountInformationStatus = bankAccountInformationStatus == null ? null : Convert.ToBase64String(Encoding.UTF8.GetBytes(bankAccountInformationStatus));
                 
                 // The caller's DTO is changed in place. After this call its bank fields hold
                 // Base64 text instead of the values the user typed.
