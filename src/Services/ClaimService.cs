@@ -242,7 +242,7 @@ namespace EvroRa.Services
                     // Status records the raw transport code whether or not it succeeded.
                     preprocessedClaim.Status = webResponse.WebSuccessFail;
                     // A null status code throws here after Status was already written; the
-                    // exception is only logged, so the returned object has no error message.
+                    // exception is logged and the returned object carries an error message.
                     if ((webResponse.WebSuccessFail).Equals("A000"))
                     {
                         if (webResponse.ClaimId != null)
@@ -275,6 +275,7 @@ namespace EvroRa.Services
             catch (Exception e)
             {
                 LogFactory.Get(this).Error("Error submitting claim: " + e.Message);
+                preprocessedClaim.ErrorMessage = Strings.ServerReturnError;
             }
 
             return preprocessedClaim;
