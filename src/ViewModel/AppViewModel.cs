@@ -55,8 +55,9 @@ namespace EvroRa.ViewModel
         }
 
         /// <summary>
-        /// The handler is attached in the constructor and never detached, so every view model
-        /// instance shows its own snackbar for each change. Failures are only logged because an
+        /// The handler is attached in the constructor and detached when the page is popped or
+        /// removed, so every live view model instance shows its own snackbar for each change.
+        /// Failures are only logged because an
         /// async void handler has no caller to report to.
         /// </summary>
         private async void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
@@ -187,11 +188,13 @@ namespace EvroRa.ViewModel
 
         public override void OnPop(bool modal)
         {
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
             base.OnPop(modal);
         }
 
         public override async void OnRemove(bool modal)
         {
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
             base.OnRemove(modal);
         }
 
