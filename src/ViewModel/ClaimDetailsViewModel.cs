@@ -637,8 +637,8 @@ namespace EvroRa.ViewModel
             var dateOfService = DateTime.Now;
             try
             {
-                // Convert.ToDateTime parses with the current culture.
-                dateOfService = Convert.ToDateTime(_claimService.ClaimDetails.DateOfService);
+                // DateOfService is parsed as MM/dd/yyyy with the invariant culture.
+                dateOfService = DateTime.ParseExact(_claimService.ClaimDetails.DateOfService, "MM/dd/yyyy", CultureInfo.InvariantCulture);
             }
             catch (Exception e)
             {
@@ -926,7 +926,11 @@ namespace EvroRa.ViewModel
         {
             ShowMainLoader = true;
             AnalyticsHelper.Track(UserTapped.SubmitClaim, PageName);
-            await PrepareClaimPreprocess();
+            if (!await PrepareClaimPreprocess())
+            {
+                ShowMainLoader = false;
+                return;
+            }
 
             if (!string.IsNullOrEmpty(PrepareClaimProcess.LegalText))
             {
@@ -934,8 +938,11 @@ namespace EvroRa.ViewModel
 
                 if (res)
                 {
-                    if (DocumentsToBeUploaded != null && DocumentsToBeUploaded.Any())
-                        await UploadDocuments(DocumentsToBeUploaded.ToList());
+                    if (DocumentsToBeUploaded != null && DocumentsToBeUploaded.Any() && !await UploadDocuments(DocumentsToBeUploaded.ToList()))
+                    {
+                        ShowMainLoader = false;
+                        return;
+                    }
 
 
                     // The number of pending documents decides whether the docs-required prompt
@@ -1180,6 +1187,7 @@ namespace EvroRa.ViewModel
                     await Navigation.CurrentPage.Navigation.PopAllPopupAsync(true);
                 }
                 catch (Exception) { }
+                return false;
             }
 
             return true;
