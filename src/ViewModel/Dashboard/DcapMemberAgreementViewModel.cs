@@ -82,6 +82,7 @@ namespace EvroRa.ViewModel.Dashboard
             // The upload waits for the converter to post "PdfStatus". Any status without
             // "Completed" is treated as a failed conversion. Every branch unsubscribes, so the
             // handler acts on one status message only.
+            MessagingCenter.Unsubscribe<string>(this, "PdfStatus");
             MessagingCenter.Subscribe<string>(this, "PdfStatus", async (sender) =>
             {
                 if (sender.Contains("Completed"))
