@@ -35,10 +35,10 @@ namespace EvroRa.ViewModel
         private string _selectedRelationshipStatus;
 
         /// <summary>
-        /// Earliest date the birth date picker offers: today's month and day in 1901, taken once
-        /// when the view model is built.
+        /// Earliest date the birth date picker offers: today's month and day in 1901 (February 28
+        /// when today is February 29), taken once when the view model is built.
         /// </summary>
-        public readonly DateTime MinimumDate = new DateTime(1901, DateTime.Now.Month, DateTime.Now.Day);
+        public readonly DateTime MinimumDate = DateTime.Today.AddYears(1901 - DateTime.Today.Year);
 
         protected override PageName PageName => PageName.Dependent;
 
