@@ -251,13 +251,14 @@ namespace EvroRa.ViewModel
                     From1 = last6Month;
                     From2 = today;
                     break;
-                // Indexes 6 and 7 both use the user's custom dates; index 5 has no case and falls
+                // Indexes 6, 7 and 8 use the user's custom dates; index 5 has no case and falls
                 // to the default.
                 case 6:
                     From1 = UserInitialDate;
                     From2 = UserFinalDate;
                     break;
                 case 7:
+                case 8:
                     From1 = UserInitialDate;
                     From2 = UserFinalDate;
                     break;
@@ -279,9 +280,8 @@ namespace EvroRa.ViewModel
                     Show = "PAID";
                     break;
                 case 3:
-                    // This case takes its value from a localized string, while the constructor
-                    // matches the literal "IN PROGRESS".
-                    Show = Strings.InProgress;
+                    // This value matches the literal "IN PROGRESS" used by the constructor.
+                    Show = "IN PROGRESS";
                     break;
                 case 4:
                     Show = "INCOMPLETE";
@@ -493,11 +493,10 @@ namespace EvroRa.ViewModel
 
             if (customSelected)
             {
-                CustomSelected = true;
-
-                // Index 8 matches no preset and falls to the default in ChangeFilterValue unless a
-                // picker changes it.
+                // Index 8 matches no preset and keeps the custom dates in ChangeFilterValue unless
+                // a picker changes it.
                 SelectedIndexFrom = 8;
+                CustomSelected = true;
                 UserInitialDate = from;
                 UserFinalDate = from2;
             }
