@@ -120,6 +120,8 @@ namespace EvroRa.ViewModel
                     // paging.
                     if (TotalNumberOfTransactions != -1 && TotalNumberOfTransactions == HSOADList?.Count)
                         goto Stop;
+                    if (accountOverview == null)
+                        goto Stop;
 
                     // Pages are 1-based on the server: with 50 items loaded, page becomes 2 and
                     // the request asks for page 3.
