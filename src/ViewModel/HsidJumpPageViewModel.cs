@@ -240,6 +240,7 @@ namespace EvroRa.ViewModel
 
             if (!responseAsync)
             {
+                ShowMainLoader = false;
                 await Navigation.PopAsync();
                 return;
             }
