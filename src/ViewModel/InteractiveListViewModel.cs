@@ -164,7 +164,7 @@ namespace EvroRa.ViewModel
                     {
                         // Returns early while a refresh is running, so a pull gesture that starts
                         // a second refresh is ignored.
-                        if (IsRefreshing)
+                        if (!RefreshCommand.CanRun)
                         {
                             return;
                         }
