@@ -75,15 +75,15 @@ namespace EvroRa.ViewModel
             };
             var response = await _paymentcardService.ReportPaymentcard(cmd);
 
-            // Success is any status containing "A000"; on a null response the else branch reads
-            // response.Status and throws.
+            // Success is any status containing "A000"; on a null response the else branch shows
+            // the error alert without a status.
             if (response != null && response.Status.Contains("A000"))
             {
                 await DisplayAlert(Strings.Information, response.Response.ActionMessage, Strings.Ok);
             }
             else
             {
-                await DisplayAlert(Strings.Error, response.Status, Strings.Ok);
+                await DisplayAlert(Strings.Error, response?.Status, Strings.Ok);
             }
             return result;
         }
