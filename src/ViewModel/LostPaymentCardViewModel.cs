@@ -39,14 +39,16 @@ namespace EvroRa.ViewModel
         public string ReplaceCardNote { get => _replaceCardNote; set => SetProperty(ref _replaceCardNote, value); }
 
 
+        private RelayCommand _confirmCommand;
+
         /// <summary>
-        /// An expression-bodied property creates a new command on every read, so setting CanRun on
-        /// ConfirmCommand inside Confirm changes a fresh instance, not the bound one.
+        /// The command is created once and cached, so setting CanRun on ConfirmCommand inside
+        /// Confirm changes the bound instance.
         /// </summary>
-        public RelayCommand ConfirmCommand => new RelayCommand(async () =>
+        public RelayCommand ConfirmCommand => _confirmCommand ?? (_confirmCommand = new RelayCommand(async () =>
         {
             await Confirm();
-        }, true);
+        }, true));
 
         public RelayCommand CancelCommand => new RelayCommand(async () =>
         {
@@ -115,8 +117,8 @@ namespace EvroRa.ViewModel
         protected override PageName PageName => PageName.LostPaymentCard;
 
         /// <summary>
-        /// Returns true only when the status contains "A000"; a null response makes the else branch
-        /// throw when it reads Status.
+        /// Returns true only when the status contains "A000"; a null response shows the error alert
+        /// without a status.
         /// </summary>
         public async Task<bool> ReportPaymentCard()
         {
@@ -138,7 +140,7 @@ namespace EvroRa.ViewModel
             }
             else
             {
-                await DisplayAlert(Strings.Error, Strings.ServiceError + " " + response.Status, Strings.Ok);
+                await DisplayAlert(Strings.Error, Strings.ServiceError + " " + response?.Status, Strings.Ok);
             }
             return successStatus;
         }
