@@ -68,14 +68,16 @@ namespace EvroRa.ViewModel
 
         public async Task OnAppearing()
         {
-            // Runs each time the page appears and adds the card holders again without clearing the
-            // list, so holders can repeat.
+            // Runs each time the page appears and reloads the card holders into the
+            // list.
             await GetCardHolders();
         }
 
         private async Task GetCardHolders(bool recache = false)
         {
             ShowMainLoader = true;
+            try
+            {
 
             // Assumes a signed-in user with a selected employer; if either is missing, this
             // throws.
@@ -86,11 +88,16 @@ namespace EvroRa.ViewModel
             };
 
             var cardHoldersResponse = await _paymentcardService.GetCardholders(command);
+            Members.Clear();
             foreach (var cardHolder in cardHoldersResponse.Response)
             {
                 Members.Add(new Member { Id = cardHolder.DependentId, FullName = $"{cardHolder.FirstName} {cardHolder.LastName}",CardHolderData = cardHolder});
             }
-            ShowMainLoader = false;
+            }
+            finally
+            {
+                ShowMainLoader = false;
+            }
         }
 
         protected async Task Continue()

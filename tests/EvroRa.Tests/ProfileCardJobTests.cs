@@ -148,6 +148,10 @@ namespace EvroRa.Tests
             phone.Run("tap Report Card Missing");
             phone.Run("tap Jordan Rivera");
             Assert.Contains("LostPaymentCardAddressConfirmationPage", phone.Run("tap Continue"));
+            // Coming back from the address page lists each holder once.
+            Assert.Contains("list: 2 items", phone.Run("back"));
+            phone.Run("tap Jordan Rivera");
+            Assert.Contains("LostPaymentCardAddressConfirmationPage", phone.Run("tap Continue"));
             Assert.Contains("reported lost or stolen", phone.Run("tap Submit"));
             Assert.Contains("Lost or stolen", phone.Run("ok"));
 
