@@ -51,7 +51,11 @@ namespace EvroRa.ViewModel
 
                 // synevanBank eligibility screen
                 if (await AppHelper.HandleSynevanBankEligibility(SelectedEmployerItem.User, Navigation))
+                {
+                    ShowMainLoader = false;
+                    SelectedEmployerCommand.CanRun = true;
                     return;
+                }
 
                 // The session is built from the chosen row, with the picked employer rather than
                 // the user's first.
@@ -79,7 +83,7 @@ namespace EvroRa.ViewModel
                     _accountService.CommuterBenefitsLink = await _accountService.FetchCommuterBenefitsLink();
 
                     // Card validation depends on the picked employer's "Y" flag.
-                    await RunLoginCommand(PageName, _accountService.CurrentUser.TouchIdToken, SelectedEmployerItem?.Employer?.RequireCardValidation.Equals("Y") ?? false);
+                    await RunLoginCommand(PageName, _accountService.CurrentUser.TouchIdToken, SelectedEmployerItem?.Employer?.RequireCardValidation?.Equals("Y") ?? false);
                     ShowMainLoader = false;
                     SelectedEmployerItem = null;
                 }
