@@ -178,11 +178,15 @@ namespace EvroRa.ViewModel
 
         private void SetUpListEligibleAccounts()
         {
-            // When the claim has no eligible accounts, the list stays unset. Code that walks
-            // EligibleAccountsList expects it to be filled.
+            // When the claim has no eligible accounts, the list is set to an empty collection, so
+            // code that walks EligibleAccountsList always has a list.
             if (_claimService.ClaimDetails.EligibleAccounts.Any())
             {
                 EligibleAccountsList = _claimService.ClaimDetails.EligibleAccounts;
+            }
+            else
+            {
+                EligibleAccountsList = new ObservableCollection<EligibleAccounts>();
             }
         }
 
@@ -296,14 +300,15 @@ namespace EvroRa.ViewModel
 
         private async Task<bool> MultipayValidation()
         {
-            // The limit is the full claim amount, read with en-US rules after removing "$" and
-            // ",". The amount due is not used here.
+            // The limit is the claim amount less the amount already paid, both read with en-US
+            // rules after removing "$" and ",". An unreadable paid amount counts as 0.
             var claimAmount = Convert.ToDouble(_claimService.ClaimDetails.ClaimAmount.Replace("$", "").Replace(",", ""), new CultureInfo("en-US"));
+            double.TryParse((_claimService.ClaimDetails.PaidAmount ?? "0").Replace("$", "").Replace(",", ""), NumberStyles.Any, new CultureInfo("en-US"), out var alreadyPaid);
             // TotalPaid is set by PopulateClaimInformationRequest. SubmitMultiPay has to call that
             // method before this validation.
-            if (TotalPaid > claimAmount)
+            if (Math.Round(TotalPaid, 2) > Math.Round(claimAmount - alreadyPaid, 2))
             {
-                await DisplayAlert(Strings.ValidationError, Strings.AmountLessEqual + _claimService.ClaimDetails.ClaimAmount, Strings.Ok, new CancellationTokenSource());
+                await DisplayAlert(Strings.ValidationError, Strings.AmountLessEqual + AmountDue, Strings.Ok, new CancellationTokenSource());
                 return false;
             }
             if (TotalPaid <= 0)
