@@ -48,6 +48,10 @@ namespace EvroRa.ViewModel
             {
                 // Matching uses ==, which compares references unless PayeeDTO overloads it. An
                 // added payee goes in once, and the list is sorted again by Name.
+                if (claimService.ClaimPrefillData == null || claimService.ClaimPrefillData.Payees == null)
+                {
+                    return;
+                }
                 var Payee = claimService.ClaimPrefillData.Payees.FirstOrDefault(s => s == arg);
                 if (Payee == null)
                 {
