@@ -69,8 +69,9 @@ namespace EvroRa.ViewModel
                 sessionId = _accountService.CurrentUser.SessionID
             };
             var response = await _paymentcardService.GetCardholders(cmd, recache);
-            // A null response or a null Response list throws here, and ShowMainLoader then stays
-            // true.
+            // A null response or a null Response list adds no cardholders, and the loader is
+            // still hidden.
+            if (response?.Response != null)
             foreach (var c in response.Response)
             {
                 Members.Add(new Member
