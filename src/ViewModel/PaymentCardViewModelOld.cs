@@ -112,9 +112,9 @@ namespace EvroRa.ViewModel
                 // A null date shows as "N/A". An empty string is kept as it is.
                 CardExpiry = ret.Response.ExpirationDate == null ? "N/A" : ret.Response.ExpirationDate;
                 PinGenerationDate = ret.Response.PinGenerationDate == null ? "N/A" : ret.Response.PinGenerationDate;
-                // MailDate arrives as Unix seconds in a string. A non-numeric value makes
-                // long.Parse throw and leaves the later fields unset.
-                MailDate = ret.Response.MailDate == null ? "N/A" : long.Parse(ret.Response.MailDate).UnixTimeStampToDateTimeString();
+                // MailDate arrives as Unix seconds in a string. A null, empty or non-numeric
+                // value shows as "N/A".
+                MailDate = long.TryParse(ret.Response.MailDate, out var mailSeconds) ? mailSeconds.UnixTimeStampToDateTimeString() : "N/A";
                 CardReplacementCost = ret.Response.CardReplacementCost;
                 CardLostStolenCost = ret.Response.CardLostStolenCost;
 
@@ -147,7 +147,7 @@ namespace EvroRa.ViewModel
             };
 
             var ret = await this._paymentcardService.GetPaymentcardSettings(request);
-            if (ret != null)
+            if (ret != null && ret.Response != null)
             {
                 result = ret.Response;
 
@@ -178,6 +178,9 @@ namespace EvroRa.ViewModel
                 // The lambda captures this result, so the holder page gets the flags from the
                 // settings load that built the command.
                 this.GoToPaymentCardHoldersPageCommand = new RelayCommand(async () => { await this.GoToPaymentCardHoldersPage(result.AddUserEnabled, result.RemoveUserEnabled); });
+                RaisePropertyChanged(nameof(GoToReplacePaymentCardPageCommand));
+                RaisePropertyChanged(nameof(GoToLostPaymentCardPageCommand));
+                RaisePropertyChanged(nameof(GoToPaymentCardHoldersPageCommand));
             }
 
             return result;
