@@ -297,16 +297,16 @@ namespace EvroRa.ViewModel
             }
 
 
-            // Unlike the check above, this parse uses the current culture.
-            if (!float.TryParse(amountToValidate, out _))
+            // Like the check above, this parse uses en-US rules.
+            if (!float.TryParse(amountToValidate, NumberStyles.Float | NumberStyles.AllowThousands, _enUsCulture, out var amountValue))
             {
                 ShowMainLoader = false;
                 await DisplayAlert(null, Strings.PleaseEnterAValidClaimAmount, Strings.Ok);
                 return false;
             }
 
-            // Only the exact text "0.00" is rejected as zero; "0" or "0.0" pass this check.
-            if (string.IsNullOrEmpty(PaymentAmmount) || amountToValidate == "0.00")
+            // Any amount whose parsed value is zero is rejected, whatever its written form.
+            if (string.IsNullOrEmpty(PaymentAmmount) || amountValue == 0)
             {
                 ShowMainLoader = false;
                 await DisplayAlert(null, Strings.PleaseEnterANonzeroClaimAmount, Strings.Ok);
