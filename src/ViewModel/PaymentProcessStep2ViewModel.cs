@@ -417,10 +417,8 @@ namespace EvroRa.ViewModel
         public bool CanGoNext
         {
             get => _canGoNext;
-            // The field ends up holding SetProperty's result (whether the value changed) rather
-            // than the value itself. CanGoNext therefore reads false after a set that makes no
-            // change.
-            set => _canGoNext = SetProperty(ref _canGoNext, value);
+            // The field holds the value itself; SetProperty raises the change notification.
+            set => SetProperty(ref _canGoNext, value);
         }
         private async Task GoNext()
         {
@@ -592,7 +590,7 @@ namespace EvroRa.ViewModel
                 // A type chosen from the list is checked before it is accepted: dependent claims
                 // first, then pay-provider permissions. When a check fails, the previous selection
                 // stays.
-                if (!serviceType.AllowsDependentClaim && !SelectedMember.IsPrimary)
+                if (!serviceType.AllowsDependentClaim && SelectedMember != null && !SelectedMember.IsPrimary)
                 {
                     await Navigation.CurrentPage.Navigation.PushPopupAsync(new BasicPopup(Strings.Error,
                         Strings.ServiceTypeNotAllowedErrorMessage), true);
