@@ -247,6 +247,8 @@ namespace EvroRa.ViewModel
         {
             ShareCommand.CanRun = false;
             ShowMainLoader = true;
+            try
+            {
 
 
             // Downloading needs FileSource to be an absolute URI; it is set by the view action or
@@ -267,8 +269,9 @@ namespace EvroRa.ViewModel
                 fileExt = ".png";
             }
             string targetFile = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), _receipt.FileName + fileExt);
-            // An existing file with the same name is reused and not overwritten, so the share
-            // sends whatever was first written under that name.
+            // An existing file with the same name is replaced, so the share sends the current
+            // receipt content.
+            System.IO.File.Delete(targetFile);
             if (!System.IO.File.Exists(targetFile))
             {
                 using (var fs = System.IO.File.Create(targetFile))
@@ -282,9 +285,13 @@ namespace EvroRa.ViewModel
                 Title = Strings.UploadedReceipts,
                 File = new ShareFile(targetFile)
             });
-            // The loader and the command are reset only when every step before them completes.
-            ShowMainLoader = false;
-            ShareCommand.CanRun = true;
+            }
+            finally
+            {
+                // The loader and the command are reset whether or not the steps before them complete.
+                ShowMainLoader = false;
+                ShareCommand.CanRun = true;
+            }
         }
     }
 }
