@@ -67,13 +67,14 @@ namespace EvroRa.ViewModel
         }
 
         #region Commands
+        private RelayCommand _confirmCommand;
         /// <summary>
-        /// Each read creates a new RelayCommand, so setting CanRun on ConfirmCommand affects only
-        /// that one instance.
+        /// Every read returns the same RelayCommand, so setting CanRun on ConfirmCommand affects
+        /// the bound command.
         /// </summary>
         public RelayCommand ConfirmCommand
         {
-            get => new RelayCommand(async () => await Confirm());
+            get => _confirmCommand ?? (_confirmCommand = new RelayCommand(async () => await Confirm()));
         }
         public RelayCommand CancelCommand
         {
