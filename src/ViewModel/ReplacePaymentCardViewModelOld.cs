@@ -66,9 +66,10 @@ namespace EvroRa.ViewModel
 
         private async Task GetCardHolders(bool recache = false)
         {
-            // The loader is turned off only after the loop. If the call throws, or ret is null, it
-            // stays on.
+            // The loader is turned off once loading ends, whether or not the call succeeds.
             this.ShowMainLoader = true;
+            try
+            {
 
             var request = new BaseCommand()
             {
@@ -77,8 +78,8 @@ namespace EvroRa.ViewModel
             };
 
             var ret = await this._paymentcardService.GetCardholders(request);
-            // Members are appended without clearing first, so each OnAppearing adds the holders
-            // again as duplicates.
+            // Members are cleared first, so each OnAppearing reloads the holders.
+            Members.Clear();
             foreach (var cardHolder in ret.Response)
             {
                 Members.Add(new Member()
@@ -88,8 +89,11 @@ namespace EvroRa.ViewModel
                     CardHolderData = cardHolder
                 });
             }
-
-            this.ShowMainLoader = false;
+            }
+            finally
+            {
+                this.ShowMainLoader = false;
+            }
         }
 
         public async Task<PaymentcardActionDTO> ReplacePaymentCard(Member selectedCardHolder, bool recache = false)
