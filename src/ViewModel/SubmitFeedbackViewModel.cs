@@ -194,7 +194,8 @@ namespace EvroRa.ViewModel
                     if (emailMessenger.CanSendEmail)
                     {
                         var sTo = App.EmailTo;
-                        sTo = "AppFeedback@feedback.example";
+                        if (string.IsNullOrEmpty(sTo))
+                            sTo = "AppFeedback@feedback.example";
                         var emailMessage = new EmailMessageBuilder()
                                            .To(sTo)
                                            .Subject(Strings.AppFeedbackSubject)

@@ -139,7 +139,7 @@ namespace EvroRa.Tests
             phone.Run("type 5 alex@example.com");
 
             var email = phone.Run("tap SUBMIT");
-            Assert.Contains("to: AppFeedback@feedback.example", email);
+            Assert.Contains("to: AppFeedBack@feedback.example", email);
             Assert.Contains("The claim screen froze.", email);
             Assert.Contains("Employee ID : E1001", email);
             phone.Run("choose Send");
