@@ -277,9 +277,9 @@ namespace EvroRa.ViewModel
 
             }
 
-            // This is checked after the move, so reaching the last page through Next also goes on
-            // to SkipTapped.
-            if (ShowLetsGetStarted)
+            // This is reached only when Next is tapped while already on the last page, so that
+            // page is shown before SkipTapped runs.
+            else if (ShowLetsGetStarted)
                 await SkipTapped();
         }
 
