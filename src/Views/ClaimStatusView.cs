@@ -98,9 +98,9 @@ namespace EvroRa.Views
 
             var gridContainer = new Grid();
             gridContainer.Children.Add(claimsListView);
-            // The empty-state label is added only when a view model is already set and the claim
-            // list is disabled.
-            if (viewModel != null && !viewModel.IsClaimListEnabled)
+            // The empty-state label is added unless a view model is already set with the claim
+            // list enabled; its visibility then follows the binding below.
+            if (viewModel == null || !viewModel.IsClaimListEnabled)
             {
                 var emptyLabel = new Label
                 {

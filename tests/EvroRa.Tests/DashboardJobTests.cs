@@ -34,11 +34,16 @@ namespace EvroRa.Tests
         }
 
         [Fact]
-        public void NoAccountsShowTheEmptyAccountView()
+        public void NoAccountsOrClaimsShowTheEmptyViews()
         {
-            var phone = TestPhone.Start(TestServer.Seed(s => s["members"][0]["jobs"][0]["accounts"] = new JArray()));
+            var phone = TestPhone.Start(TestServer.Seed(s =>
+            {
+                s["members"][0]["jobs"][0]["accounts"] = new JArray();
+                s["members"][0]["jobs"][0]["claims"] = new JArray();
+            }));
 
             Assert.Contains("You don't have any current accounts available.", Dashboard(phone));
+            Assert.Contains(Resources.Strings.ClaimsListEmpty, phone.Run("tap Claim Status"));
         }
 
         [Fact]
