@@ -58,6 +58,10 @@ namespace EvroRa.Views
                             {
                                 carousel.TranslationY = -120;
                             }
+                            else
+                            {
+                                carousel.TranslationY = 0;
+                            }
                         }
                     }
                 }
