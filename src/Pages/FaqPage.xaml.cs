@@ -59,6 +59,7 @@ namespace EvroRa.Pages
                 var uri = new Uri(e.Url);
                 Device.OpenUri(uri);
                 e.Cancel = true;
+                activityIndicator.IsRunning = false;
             }
         }
 
