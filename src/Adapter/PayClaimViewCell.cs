@@ -251,9 +251,8 @@ namespace EvroRa.Adapter
 
                     if (newText.Contains("$"))
                     {
-                        // Strips the earlier formatting back to bare digits. Commas stay, but
-                        // decimal.Parse under a culture with comma grouping accepts them.
-                        newText = newText.Replace("$", "").Replace(".", "");
+                        // Strips the earlier formatting back to bare digits.
+                        newText = newText.Replace("$", "").Replace(".", "").Replace(",", "");
                     }
 
                     // Removing leading zeros keeps the cents shift right. "$0.05" plus a typed 7
