@@ -9,7 +9,7 @@ using Xunit;
 namespace EvroRa.Tests
 {
     /// <summary>
-    /// Issue 9's jobs (claims and payments), run on the stand-in phone as a member does them.
+    /// The claim and payment jobs, run on the stand-in phone as a member does them.
     /// </summary>
     [Collection(nameof(TestPlatform))]
     public class ClaimJobTests

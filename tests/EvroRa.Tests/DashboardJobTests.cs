@@ -6,8 +6,8 @@ using Xunit;
 namespace EvroRa.Tests
 {
     /// <summary>
-    /// Issue 8's jobs: the dashboard (balances, transactions, claims, claim details, stages), run
-    /// on the stand-in phone as a member does them.
+    /// The dashboard's jobs (balances, transactions, claims, claim details, stages), run on the
+    /// stand-in phone as a member does them.
     /// </summary>
     [Collection(nameof(TestPlatform))]
     public class DashboardJobTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace EvroRa.Tests
 {
     /// <summary>
-    /// Issue 10's jobs, run on the stand-in phone as a member does them: dependent-care
+    /// The jobs run on the stand-in phone as a member does them: dependent-care
     /// certification, the FSA eligibility scanner and the receipt folder.
     /// </summary>
     [Collection(nameof(TestPlatform))]

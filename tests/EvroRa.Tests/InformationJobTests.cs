@@ -10,7 +10,7 @@ using Xunit;
 namespace EvroRa.Tests
 {
     /// <summary>
-    /// Issue 12's jobs (web pages, information, feedback, rating, marketing, developer page), run
+    /// The information jobs (web pages, information, feedback, rating, marketing, developer page), run
     /// on the stand-in phone as a member does them.
     /// </summary>
     [Collection(nameof(TestPlatform))]

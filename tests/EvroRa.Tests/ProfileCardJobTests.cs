@@ -4,7 +4,7 @@ using Xunit;
 namespace EvroRa.Tests
 {
     /// <summary>
-    /// Issue 11's jobs (profile, dependents, bank accounts, PBA, payment cards), run on the
+    /// The profile and card jobs (profile, dependents, bank accounts, PBA, payment cards), run on the
     /// stand-in phone as a member does them.
     /// </summary>
     [Collection(nameof(TestPlatform))]

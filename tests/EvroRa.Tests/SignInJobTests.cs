@@ -12,7 +12,7 @@ using Xunit;
 namespace EvroRa.Tests
 {
     /// <summary>
-    /// Issue 7's jobs, run on the stand-in phone as a member does them.
+    /// The sign-in jobs, run on the stand-in phone as a member does them.
     /// </summary>
     [Collection(nameof(TestPlatform))]
     public class SignInJobTests
