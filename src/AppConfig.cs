@@ -141,7 +141,7 @@ namespace EvroRa
                 _ => throw new NotSupportedException("Platform " + Device.RuntimePlatform + " is not supported."),
             };
 
-        //OBMOBAPP-7787 : link for Synevan Bank app
+        // link for Synevan Bank app
         public static string SynevanBankAppStoreUrl =>
             Device.RuntimePlatform switch
             {
