@@ -503,8 +503,7 @@ namespace EvroRa.ViewModel
                 }
                 if (isDocUnreachable)
                     await DisplayAlert(null, Strings.ClaimDocumentsUnreachable, Strings.Ok, new CancellationTokenSource());
-                // Uses the literal 5, the same value as MaxDocuments.
-                CanAddMoreDocuments = ClaimDocsList.Count < 5;
+                CanAddMoreDocuments = ClaimDocsList.Count < MaxDocuments;
 
                 // Unsubscribing before subscribing keeps each refresh from adding a second set of
                 // handlers.

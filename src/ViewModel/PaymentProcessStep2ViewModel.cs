@@ -1192,9 +1192,7 @@ namespace EvroRa.ViewModel
                 CanAddMoreDocuments = false;
                 try
                 {
-                    // The same limit as MAX_DOCUMENTS, written as a literal. Change the two
-                    // together.
-                    if (ClaimDocsList.Count < 5)
+                    if (ClaimDocsList.Count < MAX_DOCUMENTS)
                     {
                         ClaimDocsList.Add(new ClaimDocument(fileResult));
                         await ReloadDocuments(true);
