@@ -41,8 +41,7 @@ namespace EvroRa.Pages
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        var result = await this.Hsidwebview.EvaluateJavaScriptAsync(Constants.DocHTML);
-                        var htmlString = result;
+                        var htmlString = await this.Hsidwebview.EvaluateJavaScriptAsync(Constants.DocHTML);
                         var value = GetLoginResponseValue(htmlString);
                         if (!string.IsNullOrEmpty(value))
                         {

@@ -32,7 +32,7 @@ namespace EvroRa.Providers
         {
             var key = CreateDerivedKey(password, salt);
             var provider = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithm.AesEcbPkcs7);
-            ICryptographicKey symetricKey = provider.CreateSymmetricKey((byte[])key);
+            ICryptographicKey symetricKey = provider.CreateSymmetricKey(key);
             byte[] encrypted = WinRTCrypto.CryptographicEngine.Encrypt(symetricKey, data);
             return encrypted;
         }
@@ -41,7 +41,7 @@ namespace EvroRa.Providers
         {
             var key = CreateDerivedKey(password, salt);
             var provider = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithm.AesEcbPkcs7);
-            ICryptographicKey symetricKey = provider.CreateSymmetricKey((byte[])key);
+            ICryptographicKey symetricKey = provider.CreateSymmetricKey(key);
             byte[] decrypted = WinRTCrypto.CryptographicEngine.Decrypt(symetricKey, data);
             return decrypted;
         }
