@@ -111,9 +111,9 @@ namespace EvroRa.Controls
             AutomationProperties.SetIsInAccessibleTree(search, true);
             AutomationProperties.SetName(search, Strings.SearchTitle);
             searchContentView.Content = search;
-            var srtap = new TapGestureRecognizer();
-            srtap.Tapped += TapGestureRecognizer_Tapped;
-            search.GestureRecognizers.Add(srtap);
+            var searchTap = new TapGestureRecognizer();
+            searchTap.Tapped += TapGestureRecognizer_Tapped;
+            search.GestureRecognizers.Add(searchTap);
 
             // In search-only mode no columns are added, so the icon sits alone in the grid.
             if (ShowSearchOnly)
@@ -183,8 +183,8 @@ namespace EvroRa.Controls
             // highlight. The search icon sits in a ContentView, so the type filter skips it.
             tapped.Tapped += (sender, e) =>
             {
-                var TappedStackId = sender as StackLayout;
-                var stackLayouts = Children.Where(x => x.GetType().Equals(TappedStackId.GetType())).ToList();
+                var tappedStack = sender as StackLayout;
+                var stackLayouts = Children.Where(x => x.GetType().Equals(tappedStack.GetType())).ToList();
                 foreach (var stack in stackLayouts.OfType<StackLayout>())
                 {
                     // Relies on each tab stack holding one BoxView and one ExtendedLabel, as
@@ -195,10 +195,10 @@ namespace EvroRa.Controls
                     var tabLabel = stack.Children.OfType<ExtendedLabel>().FirstOrDefault();
                     tabLabel.TextColor = Color.Gray;
                 }
-                var selectedLine = TappedStackId.Children.OfType<BoxView>().FirstOrDefault();
+                var selectedLine = tappedStack.Children.OfType<BoxView>().FirstOrDefault();
                 selectedLine.BackgroundColor = Color.Black;
 
-                var selectedLabel = TappedStackId.Children.OfType<ExtendedLabel>().FirstOrDefault();
+                var selectedLabel = tappedStack.Children.OfType<ExtendedLabel>().FirstOrDefault();
                 selectedLabel.TextColor = Color.Black;
                 // SelectedTab binds two-way, so the chosen index flows back to the bound source.
                 SelectedTab = int.Parse(selectedLabel.StyleId);

@@ -70,7 +70,7 @@ namespace EvroRa.ViewModel
         /// -1 until the first transaction page returns. Until then the load predicate allows a
         /// fetch.
         /// </summary>
-        public int _totalNumberOfTransactions { get; set; } = -1;
+        public int TotalNumberOfTransactions { get; set; } = -1;
         private bool _showPayProvider = true;
         private bool _canFetch = true;
 
@@ -842,7 +842,7 @@ namespace EvroRa.ViewModel
 
                         // Once the loaded count equals the known total, no request is made. The
                         // empty result then sets CanFetch to false below.
-                        if (_totalNumberOfTransactions == -1 || _totalNumberOfTransactions != TransactionsList?.Count)
+                        if (TotalNumberOfTransactions == -1 || TotalNumberOfTransactions != TransactionsList?.Count)
                         {
                             // Next page number is the number of full pages loaded plus one. For
                             // example, 75 transactions give page 4.
@@ -862,7 +862,7 @@ namespace EvroRa.ViewModel
                             if (response != null)
                             {
                                 // Narrowing cast from the response count to int.
-                                _totalNumberOfTransactions = (int)response.totalCount;
+                                TotalNumberOfTransactions = (int)response.totalCount;
                                 transactions = response.transactions;
                             }
                         }
@@ -874,11 +874,11 @@ namespace EvroRa.ViewModel
 
                         return transactions;
                     },
-                    OnCanLoadMore = () => ((!IsLoaded) && (CanFetch || _totalNumberOfTransactions == -1 || TransactionsList.Count < _totalNumberOfTransactions)),
+                    OnCanLoadMore = () => ((!IsLoaded) && (CanFetch || TotalNumberOfTransactions == -1 || TransactionsList.Count < TotalNumberOfTransactions)),
                     OnAfterLoadMore = () =>
                     {
                         IsLoaded = true;
-                        if (TransactionsList.Count == _totalNumberOfTransactions)
+                        if (TransactionsList.Count == TotalNumberOfTransactions)
                         {
                             CanFetch = false;
                         }

@@ -92,16 +92,16 @@ namespace EvroRa.ViewModel
 
             // The single group always starts with the "All" entry, followed by the distinct
             // section names in the order they first appear in Types.
-            var selectryHeaderSelectionModel = new HeaderServiceCategoryEntity(Strings.ServiceCategory) { Strings.All };
+            var categoryGroup = new HeaderServiceCategoryEntity(Strings.ServiceCategory) { Strings.All };
 
             // Distinct keeps one entry per section name; a null Types list throws here.
             var serviceTypes = servicesList.Types.Select(c => c.SectionName).Distinct().ToList();
             
             foreach (var option in serviceTypes)
             {
-                selectryHeaderSelectionModel.Add(option);
+                categoryGroup.Add(option);
             }
-            col.Add(selectryHeaderSelectionModel);
+            col.Add(categoryGroup);
             ServiceCategoryList = col;
         }
     }

@@ -44,16 +44,16 @@ namespace EvroRa.Views
         {
             // Runs only when the value changes; null or any non-string leaves the current titles
             // as they are, so clearing the property does not clear them.
-            if (bindable is FiveStages myHsaIconView)
+            if (bindable is FiveStages stages)
                 if (newValue is string fixedStageNum)
                 {
                     // Every stage, Decide through Optimize (InvestmentStage 0 to 4), gets the same
                     // text.
-                    myHsaIconView.DecideStageControl.TitleText = fixedStageNum;
-                    myHsaIconView.OpenStageControl.TitleText = fixedStageNum;
-                    myHsaIconView.UseStageControl.TitleText = fixedStageNum;
-                    myHsaIconView.ManageStageControl.TitleText = fixedStageNum;
-                    myHsaIconView.OptimizeStageControl.TitleText = fixedStageNum;
+                    stages.DecideStageControl.TitleText = fixedStageNum;
+                    stages.OpenStageControl.TitleText = fixedStageNum;
+                    stages.UseStageControl.TitleText = fixedStageNum;
+                    stages.ManageStageControl.TitleText = fixedStageNum;
+                    stages.OptimizeStageControl.TitleText = fixedStageNum;
                 }
         }
 

@@ -38,10 +38,10 @@ namespace EvroRa.Views
                         AnalyticsHelper.Track(UserTapped.ViewAllAccounts, PageName.Home);
                     }
 
-                    var def = BindingContext as DashboardViewModel;
-                    if (def != null)
+                    var viewModel = BindingContext as DashboardViewModel;
+                    if (viewModel != null)
                     {
-                        if (def.ShowStages)
+                        if (viewModel.ShowStages)
                         {
                             // Both reset together so the carousel is never left shifted while the
                             // stages strip is visible.
@@ -74,10 +74,10 @@ namespace EvroRa.Views
             // only the stages strip, not the carousel.
             if (propertyName?.Equals("ShowStages") == true)
             {
-                var def = BindingContext as DashboardViewModel;
-                if (def != null)
+                var viewModel = BindingContext as DashboardViewModel;
+                if (viewModel != null)
                 {
-                    if (def.ShowStages)
+                    if (viewModel.ShowStages)
                     {
                         FiveStagesContainer.TranslationY = 0;
                     }
@@ -132,12 +132,12 @@ namespace EvroRa.Views
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
-            var def = BindingContext as DashboardViewModel;
-            if (def != null)
+            var viewModel = BindingContext as DashboardViewModel;
+            if (viewModel != null)
             {
                 // A handler is added on every context change and never removed, so a reused view
                 // model collects one more handler each time.
-                def.PropertyChanged += (sender, e) =>
+                viewModel.PropertyChanged += (sender, e) =>
                 {
                     // Both arrows replay whenever the recent panel, arrow opacity or card position
                     // changes.
