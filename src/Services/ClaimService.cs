@@ -296,71 +296,71 @@ namespace EvroRa.Services
                     // an object with only Status set and no error message.
                     if ((webResponse.WebSuccessFail).Equals("A000"))
                     {
-                        ClaimResponse clm = webResponse.Claim;
+                        ClaimResponse claim = webResponse.Claim;
 
-                        claimDetails.ChargeId = clm.ChargeId;
-                        claimDetails.ClaimAmount = clm.ClaimAmount;
-                        claimDetails.ClaimId = clm.ClaimId;
-                        claimDetails.ClaimIdDecoded = DecodeClaims.DecodeClaimId(clm.ClaimId);
-                        claimDetails.ClaimStatus = clm.ClaimStatus;
-                        claimDetails.DateOfService = clm.DateOfService;
+                        claimDetails.ChargeId = claim.ChargeId;
+                        claimDetails.ClaimAmount = claim.ClaimAmount;
+                        claimDetails.ClaimId = claim.ClaimId;
+                        claimDetails.ClaimIdDecoded = DecodeClaims.DecodeClaimId(claim.ClaimId);
+                        claimDetails.ClaimStatus = claim.ClaimStatus;
+                        claimDetails.DateOfService = claim.DateOfService;
                         // Throws if the needs-docs field is null; the catch below then logs it and
                         // returns the partly filled details.
-                        claimDetails.NeedsDocs = (clm.NeedsDocs).Equals("Y");
-                        claimDetails.PaidAmount = clm.PaidAmount;
-                        claimDetails.ProviderName = clm.ProviderName;
-                        claimDetails.ProviderId = clm.ProviderId;
-                        claimDetails.ServiceForName = clm.ServiceFor;
-                        claimDetails.ServiceTypeId = clm.ServiceTypeId;
-                        claimDetails.ServiceTypeName = clm.ServiceTypeName;
-                        claimDetails.SubmitDate = clm.SubmitDate;
-                        claimDetails.Description = clm.Description;
-                        claimDetails.AccountInvoiceNumber = clm.AccountInvoiceNumber;
-                        claimDetails.CheckMemo = clm.CheckMemo;
+                        claimDetails.NeedsDocs = (claim.NeedsDocs).Equals("Y");
+                        claimDetails.PaidAmount = claim.PaidAmount;
+                        claimDetails.ProviderName = claim.ProviderName;
+                        claimDetails.ProviderId = claim.ProviderId;
+                        claimDetails.ServiceForName = claim.ServiceFor;
+                        claimDetails.ServiceTypeId = claim.ServiceTypeId;
+                        claimDetails.ServiceTypeName = claim.ServiceTypeName;
+                        claimDetails.SubmitDate = claim.SubmitDate;
+                        claimDetails.Description = claim.Description;
+                        claimDetails.AccountInvoiceNumber = claim.AccountInvoiceNumber;
+                        claimDetails.CheckMemo = claim.CheckMemo;
                         // A missing suppression flag is treated as suppressed, so uploads are
                         // allowed only when the server explicitly sends false.
-                        claimDetails.CanUploadDocumentation = !(clm.DocUploadSuppressed ?? true);
+                        claimDetails.CanUploadDocumentation = !(claim.DocUploadSuppressed ?? true);
 
-                        var EligbleAccs = new ObservableCollection<EligibleAccounts>();
-                        if (clm.EligibleAccount != null)
+                        var eligibleAccounts = new ObservableCollection<EligibleAccounts>();
+                        if (claim.EligibleAccount != null)
                         {
-                            foreach (EligibleAccountResponse cElig in clm.EligibleAccount)
+                            foreach (EligibleAccountResponse account in claim.EligibleAccount)
                             {
-                                EligibleAccounts ea = new EligibleAccounts
+                                EligibleAccounts eligibleAccount = new EligibleAccounts
                                 {
-                                    AccountBalance = cElig.Balance,
-                                    SavingsAccountId = cElig.SavingsAccountId,
-                                    SavingsAccountName = cElig.SavingsAccountName,
+                                    AccountBalance = account.Balance,
+                                    SavingsAccountId = account.SavingsAccountId,
+                                    SavingsAccountName = account.SavingsAccountName,
                                     PaidAmount = "$0.00",
                                     BalanceText = Strings.Balance
                                 };
-                                EligbleAccs.Add(ea);
+                                eligibleAccounts.Add(eligibleAccount);
 
                                 // Accounts named exactly "PBA" show a blank balance and label; a
                                 // single space is set rather than empty.
-                                if (EligbleAccs[EligbleAccs.Count - 1].SavingsAccountName.Equals("PBA"))
+                                if (eligibleAccounts[eligibleAccounts.Count - 1].SavingsAccountName.Equals("PBA"))
                                 {
-                                    EligbleAccs[EligbleAccs.Count - 1].AccountBalance = " ";
-                                    EligbleAccs[EligbleAccs.Count - 1].BalanceText = " ";
+                                    eligibleAccounts[eligibleAccounts.Count - 1].AccountBalance = " ";
+                                    eligibleAccounts[eligibleAccounts.Count - 1].BalanceText = " ";
                                 }
                             }
                         }
 
-                        claimDetails.EligibleAccounts = EligbleAccs;
+                        claimDetails.EligibleAccounts = eligibleAccounts;
 
                         var claimDocs = new List<ClaimDocs>();
                         if (webResponse.ClaimDocs != null)
                         {
-                            foreach (ClaimDocsResponse cDocs in webResponse.ClaimDocs)
+                            foreach (ClaimDocsResponse doc in webResponse.ClaimDocs)
                             {
-                                ClaimDocs cd = new ClaimDocs
+                                ClaimDocs claimDoc = new ClaimDocs
                                 {
-                                    imageId = cDocs.ImageID,
-                                    numberOfDocs = cDocs.NumberOfDocs,
-                                    recievedDate = cDocs.RecievedDate,
-                                    receivedDateFormatted = Convert.ToDateTime(cDocs.RecievedDate, CultureInfo.InvariantCulture)
+                                    imageId = doc.ImageID,
+                                    numberOfDocs = doc.NumberOfDocs,
+                                    recievedDate = doc.RecievedDate,
+                                    receivedDateFormatted = Convert.ToDateTime(doc.RecievedDate, CultureInfo.InvariantCulture)
                                 };
-                                claimDocs.Add(cd);
+                                claimDocs.Add(claimDoc);
                             }
                         }
 

@@ -494,13 +494,13 @@ namespace EvroRa.ViewModel
                                 // 50 claims loaded this requests page 3. With 30 loaded it
                                 // requests page 2 again, because integer division drops the
                                 // partial page.
-                                var vlPage = ClaimsList.Count / ClaimsListPageSize;
+                                var pagesLoaded = ClaimsList.Count / ClaimsListPageSize;
 
                                 var request = new FetchClaimsListCommand
                                 {
                                     employeeId = accountService.CurrentUser.SelectedEmployer.EmployeeID,
                                     sessionId = accountService.CurrentUser.SessionID,
-                                    Page = vlPage + 1,
+                                    Page = pagesLoaded + 1,
                                     PageSize = ClaimsListPageSize
                                 };
 
@@ -546,13 +546,13 @@ namespace EvroRa.ViewModel
 
                                 // Same page arithmetic as the action-required filter. 25 loaded
                                 // gives page 2.
-                                var vlPage = ClaimsList.Count / ClaimsListPageSize;
+                                var pagesLoaded = ClaimsList.Count / ClaimsListPageSize;
 
                                 var request = new FetchClaimsListCommand
                                 {
                                     employeeId = accountService.CurrentUser.SelectedEmployer.EmployeeID,
                                     sessionId = accountService.CurrentUser.SessionID,
-                                    Page = vlPage + 1,
+                                    Page = pagesLoaded + 1,
                                     PageSize = ClaimsListPageSize
                                 };
 
@@ -594,13 +594,13 @@ namespace EvroRa.ViewModel
 
                                 // The unfiltered list is the only one that goes through
                                 // HandleResponseAsync. It also drives IsClaimListEnabled.
-                                var vlPage = ClaimsList.Count / ClaimsListPageSize;
+                                var pagesLoaded = ClaimsList.Count / ClaimsListPageSize;
 
                                 var request = new FetchClaimsListCommand
                                 {
                                     employeeId = accountService.CurrentUser.SelectedEmployer.EmployeeID,
                                     sessionId = accountService.CurrentUser.SessionID,
-                                    Page = vlPage + 1,
+                                    Page = pagesLoaded + 1,
                                     PageSize = ClaimsListPageSize
                                 };
 
@@ -846,14 +846,14 @@ namespace EvroRa.ViewModel
                         {
                             // Next page number is the number of full pages loaded plus one. For
                             // example, 75 transactions give page 4.
-                            var vlPage = TransactionsList.Count / TransactionsListPageSize;
+                            var pagesLoaded = TransactionsList.Count / TransactionsListPageSize;
 
                             var request = new FetchTransactionsHistoryCommand
                             {
                                 employeeId = accountService.CurrentUser.SelectedEmployer.EmployeeID,
                                 sessionId = accountService.CurrentUser.SessionID,
                                 SavingsAccountId = accId,
-                                Page = vlPage + 1,
+                                Page = pagesLoaded + 1,
                                 PageSize = TransactionsListPageSize
                             };
 
@@ -1100,13 +1100,13 @@ namespace EvroRa.ViewModel
                         // empty result is returned instead.
                         if (TotalNumberOfClaims == -1 || TotalNumberOfClaims != ClaimsList?.Count)
                         {
-                            var vlPage = ClaimsList.Count / ClaimsListPageSize;
+                            var pagesLoaded = ClaimsList.Count / ClaimsListPageSize;
 
                             var request = new FetchClaimsListCommand
                             {
                                 employeeId = accountService.CurrentUser.SelectedEmployer.EmployeeID,
                                 sessionId = accountService.CurrentUser.SessionID,
-                                Page = vlPage + 1,
+                                Page = pagesLoaded + 1,
                                 PageSize = ClaimsListPageSize
                             };
 
