@@ -196,7 +196,7 @@ namespace EvroRa.Adapter
                 VerticalOptions = LayoutOptions.Center
             };
 
-            StackLayout rigthStackLayout = new StackLayout
+            StackLayout rightStackLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.EndAndExpand,
@@ -296,10 +296,10 @@ namespace EvroRa.Adapter
                 }
             };
 
-            rigthStackLayout?.Children.Add(amountLabel);
-            rigthStackLayout?.Children.Add(amountToPayField);
+            rightStackLayout?.Children.Add(amountLabel);
+            rightStackLayout?.Children.Add(amountToPayField);
 
-            amountStackLayout?.Children.Add(rigthStackLayout);
+            amountStackLayout?.Children.Add(rightStackLayout);
 
             grid?.Children.Add(balanceStackLayout, 0, 0);
             grid?.Children.Add(amountStackLayout, 1, 0);

@@ -298,13 +298,13 @@ Xamarin.Forms.BindingMode.OneWay);
         /// One horizontal row of buttons. The top margin decides where the row sits, since all rows
         /// share the same cell of this Grid.
         /// </summary>
-        private StackLayout createHorizontalStackLayout(int marginLeft, int marginTop, int marginRigth, int marginBottom)
+        private StackLayout createHorizontalStackLayout(int marginLeft, int marginTop, int marginRight, int marginBottom)
         {
             var layout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.Start,
-                Margin = new Thickness(marginLeft, marginTop, marginRigth, marginBottom),
+                Margin = new Thickness(marginLeft, marginTop, marginRight, marginBottom),
                 Spacing = 15
             };
 

@@ -194,7 +194,7 @@ namespace EvroRa.Pages
 
 		StackLayout BuildSelectedCardHolderList()
 		{
-			var selectedCardHolderStakLayout = new StackLayout
+			var selectedCardHolderStackLayout = new StackLayout
 			{
 				Orientation = StackOrientation.Vertical,
 				VerticalOptions = LayoutOptions.Start,
@@ -239,8 +239,8 @@ namespace EvroRa.Pages
 				var member = e.Item as Member;
 				member.Selected = true;
 			};
-			selectedCardHolderStakLayout.Children.Add(_selectedMemberListView);
-			return selectedCardHolderStakLayout;
+			selectedCardHolderStackLayout.Children.Add(_selectedMemberListView);
+			return selectedCardHolderStackLayout;
 		}
 	}
 }

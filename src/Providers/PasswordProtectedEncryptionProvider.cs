@@ -32,8 +32,8 @@ namespace EvroRa.Providers
         {
             var key = CreateDerivedKey(password, salt);
             var provider = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithm.AesEcbPkcs7);
-            ICryptographicKey symetricKey = provider.CreateSymmetricKey(key);
-            byte[] encrypted = WinRTCrypto.CryptographicEngine.Encrypt(symetricKey, data);
+            ICryptographicKey symmetricKey = provider.CreateSymmetricKey(key);
+            byte[] encrypted = WinRTCrypto.CryptographicEngine.Encrypt(symmetricKey, data);
             return encrypted;
         }
 
@@ -41,8 +41,8 @@ namespace EvroRa.Providers
         {
             var key = CreateDerivedKey(password, salt);
             var provider = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithm.AesEcbPkcs7);
-            ICryptographicKey symetricKey = provider.CreateSymmetricKey(key);
-            byte[] decrypted = WinRTCrypto.CryptographicEngine.Decrypt(symetricKey, data);
+            ICryptographicKey symmetricKey = provider.CreateSymmetricKey(key);
+            byte[] decrypted = WinRTCrypto.CryptographicEngine.Decrypt(symmetricKey, data);
             return decrypted;
         }
 

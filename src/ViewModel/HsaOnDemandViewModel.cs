@@ -75,10 +75,10 @@ namespace EvroRa.ViewModel
         public override async Task Init()
         {
             // A null overview list is treated as empty, so nothing is shown rather than an error.
-            var hSACollections = accountService.AccountOverviewList ?? new List<AccountOverviewDTO>();
+            var accountOverviews = accountService.AccountOverviewList ?? new List<AccountOverviewDTO>();
 
             AccountOverviewDTO accountOverview = null;
-            foreach (var overview in hSACollections)
+            foreach (var overview in accountOverviews)
             {
                 if (overview.HasLinkedAccount)
                 {

@@ -115,13 +115,13 @@ namespace EvroRa.ViewModel
         /// Seven taps on the version label open the environment switch page; the counter resets
         /// after opening so seven more taps are needed next time.
         /// </summary>
-        private const int NUBMER_OF_TAPS = 7;
+        private const int NUMBER_OF_TAPS = 7;
         private int numberOfTapsMade = 0;
 
         private async Task OnShowEnvironmentInformationCommand()
         {
             numberOfTapsMade++;
-            if (numberOfTapsMade >= NUBMER_OF_TAPS)
+            if (numberOfTapsMade >= NUMBER_OF_TAPS)
             {
                 numberOfTapsMade = 0;
                 await Navigation.PushAsync<EnvironmentChangePageViewModel>();

@@ -118,20 +118,20 @@ namespace EvroRa.ViewModel
                 AmountToPay = "$0.00";
 
                 var temp = AmountToPay.Replace("$", "");
-                var totalPaidCamount = decimal.Parse(temp);
+                var totalPaidAmount = decimal.Parse(temp);
 
                 foreach (EligibleAccounts eligibleAccount in EligibleAccountsList)
                 {
                     if (!string.IsNullOrEmpty(eligibleAccount.AmountToPayRow))
                     {
-                        totalPaidCamount += decimal.Parse(eligibleAccount.AmountToPayRow.Replace("$", ""));
+                        totalPaidAmount += decimal.Parse(eligibleAccount.AmountToPayRow.Replace("$", ""));
                     }
                 }
 
                 // The decimal point is removed, so the total's digits are read as whole cents and
                 // two decimals are put back later. For example, 12.50 becomes "1250", then
                 // "12.50", which shows as "$12.50".
-                var totalPaidString = totalPaidCamount.ToString().Replace(".", "");
+                var totalPaidString = totalPaidAmount.ToString().Replace(".", "");
 
                 // One or two digits are cents only. For example, "5" becomes 0.05 and "45" becomes
                 // 0.45, so the Insert below never gets a negative index.

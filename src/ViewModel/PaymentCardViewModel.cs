@@ -234,13 +234,13 @@ namespace EvroRa.ViewModel
                                 };
                                 if (card.CanDelete)
                                 {
-                                    var removleResponse = await _paymentcardService.RemoveCardholder(command, false);
+                                    var removeResponse = await _paymentcardService.RemoveCardholder(command, false);
                                     // Removal counts as successful only when the status contains
                                     // A000 and ActionResult is true. Any other outcome shows the
                                     // raw status as the error code.
-                                    if (removleResponse.Status.Contains("A000"))
+                                    if (removeResponse.Status.Contains("A000"))
                                     {
-                                        if (removleResponse.Response?.ActionResult ?? false)
+                                        if (removeResponse.Response?.ActionResult ?? false)
                                         {
                                             // Removal goes by CardHolderId from all three
                                             // collections: Members, the local list and the bound
@@ -254,12 +254,12 @@ namespace EvroRa.ViewModel
                                         }
                                         else
                                         {
-                                            await DisplayAlert(Strings.Error, Strings.CardHolderNotRemoved + " " + Strings.ErrorCode + ":" + removleResponse.Status, Strings.Ok, new CancellationTokenSource());
+                                            await DisplayAlert(Strings.Error, Strings.CardHolderNotRemoved + " " + Strings.ErrorCode + ":" + removeResponse.Status, Strings.Ok, new CancellationTokenSource());
                                         }
                                     }
                                     else
                                     {
-                                        await DisplayAlert(Strings.Error, Strings.CardHolderNotRemoved + " " + Strings.ErrorCode + ":" + removleResponse.Status, Strings.Ok, new CancellationTokenSource());
+                                        await DisplayAlert(Strings.Error, Strings.CardHolderNotRemoved + " " + Strings.ErrorCode + ":" + removeResponse.Status, Strings.Ok, new CancellationTokenSource());
                                     }
                                 }
                                 else

@@ -108,13 +108,13 @@ namespace EvroRa.ViewModel
 
 		}
 
-		string transacrtionStatus;
+		string transactionStatus;
 		public string TransactionStatus
 		{
-			get { return transacrtionStatus; }
+			get { return transactionStatus; }
 			set
 			{
-				SetProperty(ref transacrtionStatus, value);
+				SetProperty(ref transactionStatus, value);
 			}
 
 		}

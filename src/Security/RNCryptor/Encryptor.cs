@@ -38,7 +38,7 @@ namespace EvroRa.Security.RNCryptor
 		{
 			// options and aesMode are read only after this call.
 			configureSettings(schemaVersion);
-			byte[] plaintexBytes = TextEncoding.GetBytes(plaintext);
+			byte[] plaintextBytes = TextEncoding.GetBytes(plaintext);
 			PayloadComponents payloadComponents = new PayloadComponents();
 			payloadComponents.schema = new byte[] { (byte)schemaVersion };
 			payloadComponents.options = new byte[] { (byte)options };
@@ -52,12 +52,12 @@ namespace EvroRa.Security.RNCryptor
 			{
 				case AesMode.CTR:
 					payloadComponents.ciphertext = encryptAesCtrLittleEndianNoPadding(
-						plaintexBytes, derivedKey, payloadComponents.iv);
+						plaintextBytes, derivedKey, payloadComponents.iv);
 
 					break;
 				case AesMode.CBC:
 					payloadComponents.ciphertext = encryptAesCbcPkcs7(
-						plaintexBytes, derivedKey, payloadComponents.iv);
+						plaintextBytes, derivedKey, payloadComponents.iv);
 					break;
 			}
 
