@@ -16,7 +16,7 @@ namespace EvroRa.Common
         public string FullPath { get; private set; }
         public byte[] Data { get; set; }
 
-        public string NameWithouthExtension => Path.GetFileNameWithoutExtension(FullPath);
+        public string NameWithoutExtension => Path.GetFileNameWithoutExtension(FullPath);
 
         public static File FromData(string fullPath, byte[] data)
         {

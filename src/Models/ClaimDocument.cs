@@ -32,7 +32,7 @@ namespace EvroRa.Models
 
         public ClaimDocument(Common.File file) : this()
         {
-            Name = file.NameWithouthExtension;
+            Name = file.NameWithoutExtension;
             Path = file.FullPath;
             // Only "application/pdf" counts as a PDF. Any other MIME type is treated as an image,
             // and the file itself serves as its thumbnail.

@@ -62,14 +62,14 @@ namespace EvroRa.Pages
 
             if (propertyName.Equals("Title"))
             {
-                var isMarketAwarenessOrLocationAccuracyPage = GetType() == typeof(DashboardPage)
+                var keepsOwnTitleView = GetType() == typeof(DashboardPage)
                     || GetType() == typeof(PaymentProcessStep1Page)
                     || GetType() == typeof(PaymentProcessStep2Page)
                     || GetType() == typeof(PaymentProcessConfirmationPage)
                     || GetType() == typeof(PaymentProcessSuccessfulPage);
 
                 // These pages keep their own title view.
-                if (isMarketAwarenessOrLocationAccuracyPage is false)
+                if (keepsOwnTitleView is false)
                 {
                     NavigationPage.SetTitleView(this, new Label { Text = Title, Style = (Style)Application.Current.Resources["TitleLabel"] });
                 }

@@ -40,10 +40,10 @@ namespace EvroRa.Pages
                     // Indices 0 and 1 both lock the email and comment fields: 0 is taken as no
                     // category chosen, and 1 is the customer-service category whose notice points
                     // the user to the phone instead.
-                    var isValueEmpty = cbbCategory.SelectedIndex == 0 || cbbCategory.SelectedIndex == 1;
-                    txtEmail.IsEnabled = !isValueEmpty;
-                    editor.IsEnabled = !isValueEmpty;
-                    editor.TextColor = isValueEmpty ? Color.LightGray : Color.White;
+                    var fieldsLocked = cbbCategory.SelectedIndex == 0 || cbbCategory.SelectedIndex == 1;
+                    txtEmail.IsEnabled = !fieldsLocked;
+                    editor.IsEnabled = !fieldsLocked;
+                    editor.TextColor = fieldsLocked ? Color.LightGray : Color.White;
                 }
             };
         }

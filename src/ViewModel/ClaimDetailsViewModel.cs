@@ -414,7 +414,7 @@ namespace EvroRa.ViewModel
                 // ClaimStatus is set before ClaimAccountInvoiceNumber further down because that
                 // setter checks it. SetClaimStatusImage also sets the edit options and flags as a
                 // side effect.
-                ClaimStatus = SetClaimStatus(_claimService.ClaimDetails.ClaimStatus);
+                ClaimStatus = GetClaimStatusGroup(_claimService.ClaimDetails.ClaimStatus);
                 ClaimStatusImage = SetClaimStatusImage(_claimService.ClaimDetails.ClaimStatus);
                 DrarorexClaimStatus = _claimService.ClaimDetails.ClaimStatus;
                 ClaimNeedDocs = _claimService.ClaimDetails.NeedsDocs;
@@ -784,7 +784,7 @@ namespace EvroRa.ViewModel
         /// Maps a server status code to one of four display groups: incomplete, in progress, ready
         /// for action or paid. Unknown codes give "".
         /// </summary>
-        private string SetClaimStatus(string status)
+        private string GetClaimStatusGroup(string status)
         {
             string claimStatus = string.Empty;
 

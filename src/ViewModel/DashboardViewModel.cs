@@ -2119,12 +2119,12 @@ namespace EvroRa.ViewModel
             set => SetProperty(ref _isHsaodAccount, value);
         }
 
-        private string _hsaAdvaceStatus;
+        private string _hsaAdvanceStatus;
 
-        public string HsaAdvaceStatus
+        public string HsaAdvanceStatus
         {
-            get => _hsaAdvaceStatus;
-            set => SetProperty(ref _hsaAdvaceStatus, value);
+            get => _hsaAdvanceStatus;
+            set => SetProperty(ref _hsaAdvanceStatus, value);
         }
 
         private string _hsaodButtonText;

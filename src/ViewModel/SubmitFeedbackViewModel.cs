@@ -93,7 +93,7 @@ namespace EvroRa.ViewModel
             RequestFeedbackCommand.CanRun = false;
             AnalyticsHelper.Track(UserTapped.SubmitFeedback, PageName);
              
-            bool isFeedBackComplete = await ValidateFeedack();
+            bool isFeedBackComplete = await ValidateFeedback();
 
             if (isFeedBackComplete)
                 await SendMail(emailMessenger);
@@ -133,7 +133,7 @@ namespace EvroRa.ViewModel
             };
         }
 
-        private async Task<bool> ValidateFeedack()
+        private async Task<bool> ValidateFeedback()
         {
             // Index 0 is the placeholder entry and -1 means nothing is picked, so both count as no
             // category.
@@ -199,7 +199,7 @@ namespace EvroRa.ViewModel
                         var emailMessage = new EmailMessageBuilder()
                                            .To(sTo)
                                            .Subject(Strings.AppFeedbackSubject)
-                                           .Body(SetEmailBody())
+                                           .Body(BuildEmailBody())
                                            .Build();
 
                         emailMessenger.SendEmail(emailMessage);
@@ -237,7 +237,7 @@ namespace EvroRa.ViewModel
             base.OnRevisit(modal, fromModal);
         }
 
-        private string SetEmailBody()
+        private string BuildEmailBody()
         {
             var employeeId = string.Empty;
             var body = string.Empty;

@@ -59,8 +59,8 @@ namespace EvroRa.Views
         internal XamarinPage(Xamarin.Forms.Page page)
         {
             _page = new WeakReference<Xamarin.Forms.Page>(page);
-            // ContructViewModel reads Page, so _page must be assigned before this line.
-            _viewModel = new WeakReference<T>(ContructViewModel());
+            // ConstructViewModel reads Page, so _page must be assigned before this line.
+            _viewModel = new WeakReference<T>(ConstructViewModel());
 
             // Without this assignment the view model would have no strong holder and could be
             // collected at any time.
@@ -73,7 +73,7 @@ namespace EvroRa.Views
         /// Contructs the view model.
         /// </summary>
         /// <returns>The view model.</returns>
-        private T ContructViewModel()
+        private T ConstructViewModel()
         {
             Type vmType = typeof(T);
             // T must have a public constructor taking (INavigation, this wrapper) in that order,

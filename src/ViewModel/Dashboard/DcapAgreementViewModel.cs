@@ -235,7 +235,7 @@ namespace EvroRa.ViewModel.Dashboard
             ClaimProviderName = claimInformation.ProviderName;
             ClaimServiceFor = claimInformation.ServiceForName;
             ClaimServiceType = claimInformation.ServiceTypeName;
-            ClaimStatus = SetClaimStatus(claimInformation.ClaimStatus);
+            ClaimStatus = GetClaimStatusGroup(claimInformation.ClaimStatus);
             // Besides returning the icon, this sets ClaimStatusTextColor, ClaimCanEdit and
             // Resubmit. Those bound properties are only filled in by this call, so dropping it
             // loses the colour and both flags, not just the image.
@@ -252,7 +252,7 @@ namespace EvroRa.ViewModel.Dashboard
         /// <summary>
         /// Matching is exact and case-sensitive, so "Paid by prior Administrator" and "Paid By
         /// Other" each match only that spelling. A status added here must also be added to
-        /// SetClaimStatus, or the icon and the label text will disagree. An unknown or null status
+        /// GetClaimStatusGroup, or the icon and the label text will disagree. An unknown or null status
         /// falls to default. It then returns an empty string, leaves the colour at its default and
         /// keeps both flags unchanged.
         /// </summary>
@@ -303,7 +303,7 @@ namespace EvroRa.ViewModel.Dashboard
                     ClaimStatusTextColor = Colors.SynevanDarkGreen;
                     ClaimCanEdit = false;
                     break;
-                // These statuses show the ReadyForAction icon in grey, yet SetClaimStatus labels
+                // These statuses show the ReadyForAction icon in grey, yet GetClaimStatusGroup labels
                 // them as in progress rather than ready for action.
                 case "Repayment Received":
                 case "Partially Paid":
@@ -364,7 +364,7 @@ namespace EvroRa.ViewModel.Dashboard
         /// ready for action or paid. A null or unlisted status returns an empty string, so the
         /// label shows nothing.
         /// </summary>
-        private string SetClaimStatus(string status)
+        private string GetClaimStatusGroup(string status)
         {
             string statusResult = string.Empty;
             switch (status)
