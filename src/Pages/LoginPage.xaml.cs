@@ -58,9 +58,9 @@ namespace EvroRa.Pages
         {
             if (string.IsNullOrEmpty(loginResponse))
                 return null;
-            var startDelimiter = "'";
-            var start = loginResponse.IndexOf(startDelimiter);
-            var end = loginResponse.LastIndexOf(startDelimiter);
+            var quote = "'";
+            var start = loginResponse.IndexOf(quote);
+            var end = loginResponse.LastIndexOf(quote);
             if (start >= 0 && end > start)
             {
                 var responseValueStart = start + 1;

@@ -1307,10 +1307,10 @@ namespace EvroRa.ViewModel
             // An empty claim id means a general reload of claims and transactions. Otherwise only
             // that claim's details are fetched, and the view is opened or refreshed depending on
             // Item2.
-            MessagingCenter.Subscribe<object, Tuple<string, bool>>(this, "reloadClaimsList", async (type, vars) =>
+            MessagingCenter.Subscribe<object, Tuple<string, bool>>(this, "reloadClaimsList", async (sender, args) =>
             {
-                var claimId = vars.Item1;
-                var openDetails = vars.Item2;
+                var claimId = args.Item1;
+                var openDetails = args.Item2;
                 if (string.IsNullOrEmpty(claimId))
                 {
                     await RefreshClaimStatus();

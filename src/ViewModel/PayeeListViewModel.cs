@@ -52,8 +52,8 @@ namespace EvroRa.ViewModel
                 {
                     return;
                 }
-                var Payee = claimService.ClaimPrefillData.Payees.FirstOrDefault(s => s == arg);
-                if (Payee == null)
+                var payee = claimService.ClaimPrefillData.Payees.FirstOrDefault(s => s == arg);
+                if (payee == null)
                 {
                     claimService.ClaimPrefillData.Payees.Add(arg);
                     List = claimService.ClaimPrefillData.Payees.OrderBy(p => p.Name).ToObservableCollection();
