@@ -269,15 +269,11 @@ namespace EvroRa.ViewModel
                 fileExt = ".png";
             }
             string targetFile = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), _receipt.FileName + fileExt);
-            // An existing file with the same name is replaced, so the share sends the current
-            // receipt content.
-            System.IO.File.Delete(targetFile);
-            if (!System.IO.File.Exists(targetFile))
+            // File.Create replaces an existing file with the same name, so the share sends the
+            // current receipt content.
+            using (var fs = System.IO.File.Create(targetFile))
             {
-                using (var fs = System.IO.File.Create(targetFile))
-                {
-                    await fs.WriteAsync(fileBytes, 0, fileBytes.Length);
-                }
+                await fs.WriteAsync(fileBytes, 0, fileBytes.Length);
             }
 
             await Xamarin.Essentials.Share.RequestAsync(new ShareFileRequest
