@@ -177,7 +177,7 @@ namespace EvroRa.Tests
 
             var screen = phone.Run("tap Payment Card");
 
-            Assert.Contains("label: 02/06/2026", screen);
+            Assert.Contains("label: " + DateTime.Today.AddDays(-310).ToString("MM/dd/yyyy"), screen);
             Assert.Empty(phone.Errors);
         }
 
