@@ -51,7 +51,7 @@ namespace EvroRa.Views
             }
         }
         #endregion
-        #region ContructorAndDestructor
+        #region ConstructorAndDestructor
         /// <summary>
         /// Initializes a new instance of the <see cref="T:EvroRa.Views.XamarinPage`1"/> class.
         /// </summary>
@@ -70,7 +70,7 @@ namespace EvroRa.Views
         #endregion
         #region Methods
         /// <summary>
-        /// Contructs the view model.
+        /// Constructs the view model.
         /// </summary>
         /// <returns>The view model.</returns>
         private T ConstructViewModel()
