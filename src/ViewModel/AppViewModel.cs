@@ -516,7 +516,12 @@ namespace EvroRa.ViewModel
         {
             if (Navigation.NavigationStack != null)
             {
-                (Navigation.NavigationStack).ToObservableCollection().Clear();
+                // Every page below the top one is removed; NavigationStack is a copy.
+                var stack = Navigation.NavigationStack;
+                for (var i = 0; i < stack.Count - 1; i++)
+                {
+                    Navigation.Remove(stack[i]);
+                }
             }
         }
 

@@ -39,6 +39,7 @@ namespace EvroRa.Tests
             phone.Do("ok", "tap Thanks, Got It");
             Assert.IsType<DashboardPage>(Shown(phone));
             Assert.DoesNotContain(phone.Invoke(() => phone.ShownPages()[^1].Navigation.NavigationStack.ToList()), p => p is TutorialPage);
+            Assert.Contains("back would leave the app", phone.Run("back"));
 
             phone.Do("tap MenuButton", "tap Log Out", "tap Yes");
             phone.SignIn("alex.rivera", "Sunrise2024");
