@@ -196,8 +196,8 @@ namespace EvroRa.ViewModel
             SelectedIndexFrom = FilterExtension.GetFilterIndexFromDate(AdvancedFilterType.DateRange, startDate);
             if (customDateSelected)
             {
-                CustomDateSelected = true;
                 SelectedIndexFrom = 8;
+                CustomDateSelected = true;
                 UserInitialDate = startDate;
                 UserFinalDate = endDate;
             }

@@ -292,10 +292,11 @@ namespace EvroRa.ViewModel
 			// reset to a range from 1 Jan 2000 to today.
 			if (customDateSelected)
 			{
-				CustomDateSelected = true;
 				// Index 8 is assigned only for a custom date and is outside the 6 and 7 that open
-				// the pickers, so setting it does not open either picker.
+				// the pickers, so setting it does not open either picker. It clears
+				// CustomDateSelected, which is set after it.
 				SelectedIndexFrom = 8;
+				CustomDateSelected = true;
 				UserInitialDate = startDate;
 				UserFinalDate = endDate;
 			}
