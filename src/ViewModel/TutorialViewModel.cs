@@ -103,10 +103,10 @@ namespace EvroRa.ViewModel
 
         private async void LetsGetStarted()
         {
-            LetsGetStartedCommand.CanRun = true;
+            LetsGetStartedCommand.CanRun = false;
             AnalyticsHelper.Track(UserTapped.GetStarted, PageName);
             await FinishTutorial();
-            LetsGetStartedCommand.CanRun = false;
+            LetsGetStartedCommand.CanRun = true;
         }
 
         public RelayCommand NextCommand { get; private set; }
