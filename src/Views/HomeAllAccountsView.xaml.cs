@@ -22,8 +22,8 @@ namespace EvroRa.Views
         {
             base.OnBindingContextChanged();
 
-            // Rows are built only once; a later binding context change keeps the first carousel's
-            // rows instead of adding duplicates.
+            // Rows are built only once, from the first carousel with a loaded account list; a later
+            // binding context change keeps those rows instead of adding duplicates.
             if (isLoaded)
             {
                 return;
@@ -67,8 +67,8 @@ namespace EvroRa.Views
                     StackLayout.Children.Add(view);
                     index++;
                 }
+                isLoaded = true;
             }
-            isLoaded = true;
         }
 
         private static Frame InitView(string text, string amount, string accountStatus)
