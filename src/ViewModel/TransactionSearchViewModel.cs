@@ -159,11 +159,11 @@ namespace EvroRa.ViewModel
 				Search = filter.SearchPhrase;
 				FullTransactionsList = new InfiniteScrollCollection<Transaction>();
 				// The label defaults to the all-accounts text and is replaced by the account's
-				// name when its id matches. accList is not checked for null here.
+				// name when its id matches.
 				if (!string.IsNullOrEmpty(Account) )
 				{
 					AccountLabel = EvroRa.Resources.Strings.AllAccountTransactionFilterButtonText;
-					List<AccountOverviewDTO> accList = accountService.AccountOverviewList;
+					List<AccountOverviewDTO> accList = accountService.AccountOverviewList ?? new List<AccountOverviewDTO>();
 					foreach (var acc in accList){
 						if (acc.Id.Equals(Account)){
 							AccountLabel = acc.AccountName;
