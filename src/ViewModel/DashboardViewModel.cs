@@ -509,7 +509,7 @@ namespace EvroRa.ViewModel
                                 if (response != null)
                                 {
                                     TotalNumberOfClaims = response.TotalCount;
-                                    claims = response.ClaimsList;
+                                    claims = response.ClaimsList ?? claims;
                                 }
 
                                 // An empty page stops further fetches, even if the reported total
@@ -561,7 +561,7 @@ namespace EvroRa.ViewModel
                                 if (response != null)
                                 {
                                     TotalNumberOfClaims = response.TotalCount;
-                                    claims = response.ClaimsList;
+                                    claims = response.ClaimsList ?? claims;
                                 }
 
                                 if (claims.Count == 0)
@@ -748,8 +748,6 @@ namespace EvroRa.ViewModel
         {
             try
             {
-                // If LoadMoreAsync throws, CanRun is not restored, because the reset sits inside
-                // the try.
                 LoadMoreClaimsCommand.CanRun = false;
 
                 AnalyticsHelper.Track(UserTapped.LoadMoreClaims, CurrentPage);
@@ -768,6 +766,7 @@ namespace EvroRa.ViewModel
             catch (Exception e)
             {
                 Crashes.TrackError(e);
+                LoadMoreClaimsCommand.CanRun = true;
             }
         }
 
@@ -831,8 +830,9 @@ namespace EvroRa.ViewModel
                 }
 
                 // A new collection starts a new paging sequence for the chosen account. CanFetch
-                // is reopened here.
+                // is reopened here, and the last account's total is dropped.
                 CanFetch = true;
+                TotalNumberOfTransactions = -1;
 
                 TransactionsList = new InfiniteScrollCollection<Transaction>
                 {
@@ -1090,6 +1090,7 @@ namespace EvroRa.ViewModel
             try
             {
                 RefreshingClaimStatus = true;
+                TotalNumberOfClaims = -1;
                 ClaimsList = new InfiniteScrollCollection<Claim>
                 {
                     OnLoadMore = async () =>
@@ -1157,12 +1158,12 @@ namespace EvroRa.ViewModel
                 await ClaimsList.LoadMoreAsync();
                 claimService.ClaimsList = ClaimsList;
 
-                // If loading throws, this line is skipped, and RefreshingClaimStatus stays true.
                 RefreshingClaimStatus = false;
             }
             catch (Exception e)
             {
                 Crashes.TrackError(new ApplicationException("Error getting ClaimStatus", e));
+                RefreshingClaimStatus = false;
             }
         }
 
@@ -1286,9 +1287,7 @@ namespace EvroRa.ViewModel
             HomeList = new ObservableCollection<Carousel>();
             SpendingIn = Resources.Strings.MySpendingIn;
             ClaimsList = new InfiniteScrollCollection<Claim>();
-            // This dereferences EmployerSettings before the null check below. A null
-            // EmployerSettings throws here.
-            ShouldShowReimburseMyself = !accountService.EmployerSettings.DisableReimburseMyself;
+            ShouldShowReimburseMyself = accountService.EmployerSettings?.DisableReimburseMyself == false;
             RegisterHandlesForInactivity();
             // The "Idle" message is sent only while the saved flag is false. After that, the flag
             // is stored so later dashboards skip it.

@@ -1,5 +1,10 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
+using EvroRa.Commands;
+using EvroRa.DTO;
+using EvroRa.Enums;
+using EvroRa.Services;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -47,6 +52,31 @@ namespace EvroRa.Tests
         }
 
         [Fact]
+        public async Task AClaimFiledAfterAnEmptyClaimListShowsOnRefresh()
+        {
+            var phone = TestPhone.Start(TestServer.Seed(s => s["members"][0]["jobs"][0]["claims"] = new JArray()));
+            Dashboard(phone);
+            Assert.Contains(Resources.Strings.ClaimsListEmpty, phone.Run("tap Claim Status"));
+
+            // The member files a claim elsewhere, on the website.
+            var user = await TestServer.SignInAsync("alex.rivera", "Sunrise2024");
+            var command = new SubmitClaimCommand { employeeId = user.SelectedEmployer.EmployeeID, sessionId = user.SessionID };
+            var claims = new ClaimService(new DataService());
+            var day = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+            var types = await claims.ServiceTypes(new ServiceTypeCommand { employeeId = command.employeeId, sessionId = command.sessionId, DateOfService = day });
+            await claims.SubmitClaim(command, ClaimSubmitOptions.FinalSubmit, new ClaimPreprocessDTO
+            {
+                DateOfService = day,
+                ServiceFor = (await claims.ClaimPrefill(command)).ServiceFors[0].Id,
+                ServiceTypeId = types.Types[0].ServiceTypeId,
+                ProviderName = "Lakeside Pharmacy",
+                ClaimAmount = "$42.50"
+            });
+
+            Assert.Contains("list: 1 items", phone.Run("refresh"));
+        }
+
+        [Fact]
         public void TransactionsTabPicksAnAccountLoadsMoreAndRefreshes()
         {
             var phone = TestPhone.Start(ManyTransactions());
@@ -58,6 +88,16 @@ namespace EvroRa.Tests
             var fsa = phone.Run("pick 3 Health Care FSA");
             Assert.Contains("list: 4 items", fsa);
             Assert.Contains("Payment to Clearview Optical", fsa);
+        }
+
+        [Fact]
+        public void AnAccountWithoutTransactionsLeavesTheNextAccountsToLoad()
+        {
+            var phone = TestPhone.Start(TestServer.Seed(s => s["members"][0]["jobs"][0]["accounts"][0]["transactions"] = new JArray()));
+            Dashboard(phone);
+
+            Assert.Contains("list: 0 items", phone.Run("tap Transactions"));
+            Assert.Contains("list: 4 items", phone.Run("pick 3 Health Care FSA"));
         }
 
         [Fact]
