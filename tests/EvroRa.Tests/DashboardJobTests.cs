@@ -1,10 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using EvroRa.Commands;
-using EvroRa.DTO;
-using EvroRa.Enums;
-using EvroRa.Services;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -59,19 +55,7 @@ namespace EvroRa.Tests
             Assert.Contains(Resources.Strings.ClaimsListEmpty, phone.Run("tap Claim Status"));
 
             // The member files a claim elsewhere, on the website.
-            var user = await TestServer.SignInAsync("alex.rivera", "Sunrise2024");
-            var command = new SubmitClaimCommand { employeeId = user.SelectedEmployer.EmployeeID, sessionId = user.SessionID };
-            var claims = new ClaimService(new DataService());
-            var day = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
-            var types = await claims.ServiceTypes(new ServiceTypeCommand { employeeId = command.employeeId, sessionId = command.sessionId, DateOfService = day });
-            await claims.SubmitClaim(command, ClaimSubmitOptions.FinalSubmit, new ClaimPreprocessDTO
-            {
-                DateOfService = day,
-                ServiceFor = (await claims.ClaimPrefill(command)).ServiceFors[0].Id,
-                ServiceTypeId = types.Types[0].ServiceTypeId,
-                ProviderName = "Lakeside Pharmacy",
-                ClaimAmount = "$42.50"
-            });
+            await TestServer.SubmitClaimAsync(await TestServer.SignInAsync("alex.rivera", "Sunrise2024"));
 
             Assert.Contains("list: 1 items", phone.Run("refresh"));
         }

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using EvroRa.Commands;
 using EvroRa.DTO;
-using EvroRa.Enums;
 using EvroRa.Services;
 using Xunit;
 
@@ -22,20 +21,9 @@ namespace EvroRa.Tests
         {
             TestServer.Start();
             var user = await TestServer.SignInAsync("alex.rivera", "Sunrise2024");
-            var dataService = new DataService();
-            var claims = new ClaimService(dataService);
-            var prefill = await claims.ClaimPrefill(Command<BaseCommand>(user));
-            var types = await claims.ServiceTypes(new ServiceTypeCommand { employeeId = user.SelectedEmployer.EmployeeID, sessionId = user.SessionID, DateOfService = "2026-12-01" });
 
-            var submitted = await claims.SubmitClaim(Command<SubmitClaimCommand>(user), ClaimSubmitOptions.FinalSubmit, new ClaimPreprocessDTO
-            {
-                DateOfService = "2026-12-01",
-                ServiceFor = prefill.ServiceFors[0].Id,
-                ServiceTypeId = types.Types[0].ServiceTypeId,
-                ProviderName = "Lakeside Pharmacy",
-                ClaimAmount = "$42.50"
-            });
-            var list = await claims.FetchClaimsList(new FetchClaimsListCommand { employeeId = user.SelectedEmployer.EmployeeID, sessionId = user.SessionID, Page = 1, PageSize = 100 });
+            var submitted = await TestServer.SubmitClaimAsync(user);
+            var list = await new ClaimService(new DataService()).FetchClaimsList(new FetchClaimsListCommand { employeeId = user.SelectedEmployer.EmployeeID, sessionId = user.SessionID, Page = 1, PageSize = 100 });
 
             Assert.Equal("A000", submitted.Status);
             Assert.Contains(list.ClaimsList, claim => claim.ChargeId == submitted.ChargeId && claim.ProviderName == "Lakeside Pharmacy");

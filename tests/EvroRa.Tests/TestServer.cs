@@ -4,8 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using EvroRa.Commands;
 using EvroRa.DTO;
+using EvroRa.Enums;
 using EvroRa.Server;
+using EvroRa.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -65,6 +68,26 @@ namespace EvroRa.Tests
                 FirstName = user.Employee.FirstName,
                 LoggedIn = true
             };
+        }
+
+        /// <summary>
+        /// Files a $42.50 Lakeside Pharmacy claim from yesterday for the signed-in member, through
+        /// the app's ClaimService, as the website would.
+        /// </summary>
+        public static async Task<ClaimPreprocessDTO> SubmitClaimAsync(SessionDTO user)
+        {
+            var command = new SubmitClaimCommand { employeeId = user.SelectedEmployer.EmployeeID, sessionId = user.SessionID };
+            var claims = new ClaimService(new DataService());
+            var day = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+            var types = await claims.ServiceTypes(new ServiceTypeCommand { employeeId = command.employeeId, sessionId = command.sessionId, DateOfService = day });
+            return await claims.SubmitClaim(command, ClaimSubmitOptions.FinalSubmit, new ClaimPreprocessDTO
+            {
+                DateOfService = day,
+                ServiceFor = (await claims.ClaimPrefill(command)).ServiceFors[0].Id,
+                ServiceTypeId = types.Types[0].ServiceTypeId,
+                ProviderName = "Lakeside Pharmacy",
+                ClaimAmount = "$42.50"
+            });
         }
     }
 }
